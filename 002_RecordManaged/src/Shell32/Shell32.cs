@@ -6,12 +6,46 @@ using System.Runtime.InteropServices;
 namespace Shell32
 {
     /// <summary>
-    /// A type-embedded COM interface. Its GUID and DispIds must match the Shell automation Folder
-    /// interface, or the calls bind to the wrong members.
+    /// The Shell automation Shell object (Shell.Application), through its IShellDispatch
+    /// interface. Like Folder and FolderItem it is called through IDispatch, so only the members
+    /// used are declared and their DispIds must match the shell's.
     /// </summary>
-    [TypeIdentifier]
+    [ComImport]
+    [Guid("D8F015C0-C278-11CE-A49E-444553540000")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    [CoClass(typeof(ShellClass))]
+    public interface Shell
+    {
+        /// <summary>
+        /// Returns the Folder for a path (or a special folder constant).
+        /// </summary>
+        [DispId(1610743810)]
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        Folder NameSpace([In][MarshalAs(UnmanagedType.Struct)] object vDir);
+    }
+
+    /// <summary>
+    /// The Shell.Application co-class, which `new Shell()` and `new ShellClass()` create.
+    /// </summary>
+    [ComImport]
+    [Guid("13709620-C279-11CE-A49E-0800373A2D86")]
+    [ClassInterface(ClassInterfaceType.None)]
+    public class ShellClass : Shell
+    {
+        [DispId(1610743810)]
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        public virtual extern Folder NameSpace([In][MarshalAs(UnmanagedType.Struct)] object vDir);
+    }
+
+    /// <summary>
+    /// A COM interface called through IDispatch. Its GUID and DispIds must match the Shell
+    /// automation Folder interface, or the calls bind to the wrong members.
+    /// </summary>
     [Guid("BBCBDE60-C3FF-11CE-8350-444553540000")]
     [ComImport]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [DefaultMember("Title")]
     public interface Folder
     {
@@ -44,11 +78,12 @@ namespace Shell32
     }
 
     /// <summary>
-    /// A type-embedded COM interface whose GUID must match the Shell FolderItem interface.
+    /// A COM interface called through IDispatch, whose GUID must match the Shell FolderItem
+    /// interface.
     /// </summary>
-    [TypeIdentifier]
     [DefaultMember("Name")]
     [ComImport]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [Guid("FAC32C80-CBE4-11CE-8350-444553540000")]
     public interface FolderItem
     {
