@@ -1,6 +1,8 @@
 // Stand-in for the product's backend, the /record/index/... service on admin.reporting.example
 // (005_report) and admin.screencast.example (006_tordeno). A plain HTTP server on this machine:
-// it prints each request and answers the endpoints in the table below from what was posted.
+// it prints each request and answers the endpoints in the table below from what was posted and
+// from what it was told before (kept in memory while it runs), and serves the packages it builds
+// for GET under /record/package/.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,9 +13,17 @@ using Newtonsoft.Json.Linq;
 
 namespace RecordServer
 {
-    class Program
+    partial class Program
     {
         const string Prefix = "/record/index/";
+
+        const string PackagePrefix = "/record/package/";
+
+        /// <summary>
+        /// Host of the request being answered, as the client named it (its Host header), for the
+        /// URLs the answers give.
+        /// </summary>
+        static string RequestHost;
 
         /// <summary>
         /// Endpoints under /record/index/, by name: each takes the posted JSON object and gives
@@ -23,6 +33,17 @@ namespace RecordServer
         {
             { "install", Install },
             { "activate", Activate },
+            { "report_log", ReportLog },
+            { "getPackage", GetPackage },
+            { "getNewVersiong", GetNewVersion },
+            { "getPushStreamPlatform", GetPushStreamPlatform },
+            { "getCode", GetCode },
+            { "register", Register },
+            { "getUserInfo", GetUserInfo },
+            { "forget_password", ForgetPassword },
+            { "isRemind", IsRemind },
+            { "remind_renew", RemindRenew },
+            { "createOrder", CreateOrder },
         };
 
         /// <summary>
@@ -62,8 +83,15 @@ namespace RecordServer
                 body = reader.ReadToEnd();
             }
             string path = request.Url.AbsolutePath;
+            RequestHost = "http://" + request.Headers["Host"];
             Console.WriteLine(request.HttpMethod + " " + path);
             Console.WriteLine(body);
+
+            if (path.StartsWith(PackagePrefix) && request.HttpMethod == "GET")
+            {
+                SendPackage(context, path.Substring(PackagePrefix.Length));
+                return;
+            }
 
             int status = 200;
             Reply reply;
@@ -110,15 +138,21 @@ namespace RecordServer
         }
 
         /// <summary>
-        /// activate: {mac}; records it and echoes the record.
+        /// activate: {mac} from 005, {mac, cpu, cpus, userId, version, operatingSystem} from 006;
+        /// records what was posted and answers the record's number (006 reads it as an int).
         /// </summary>
         static Reply Activate(JObject posted)
         {
-            return Record("activate", posted, "mac");
+            Reply reply = Record("activate", posted, "mac");
+            if (reply.Succeed)
+            {
+                reply.Data = ((JObject)reply.Data)["count"];
+            }
+            return reply;
         }
 
         /// <summary>
-        /// Records the named string fields under the action's name; a missing or empty field fails.
+        /// Records what was posted under the action's name; a missing or empty named field fails.
         /// </summary>
         static Reply Record(string action, JObject posted, params string[] fields)
         {
@@ -126,17 +160,25 @@ namespace RecordServer
             record["action"] = action;
             foreach (string field in fields)
             {
-                JToken value = posted[field];
-                if (value == null || value.Type != JTokenType.String || (string)value == "")
+                if (Text(posted, field) == "")
                 {
                     return Reply.Fail("missing " + field);
                 }
-                record[field] = value;
             }
+            record.Merge(posted);
             record["time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             Records.Add(record);
             record["count"] = Records.Count;
-            return new Reply { Succeed = true, Message = "", Data = record };
+            return Reply.Ok(record);
+        }
+
+        /// <summary>
+        /// The posted string field, or "" when it is missing, null or not a string.
+        /// </summary>
+        static string Text(JObject posted, string field)
+        {
+            JToken value = posted[field];
+            return value != null && value.Type == JTokenType.String ? (string)value : "";
         }
     }
 
@@ -149,7 +191,17 @@ namespace RecordServer
 
         public string Message { get; set; }
 
+        /// <summary>
+        /// Left out when null, so a failure reads as default data in any BaseReturnModel&lt;T&gt;
+        /// (a null would not convert to an int).
+        /// </summary>
+        [JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
         public object Data { get; set; }
+
+        public static Reply Ok(object data)
+        {
+            return new Reply { Succeed = true, Message = "", Data = data };
+        }
 
         public static Reply Fail(string message)
         {
