@@ -79,13 +79,13 @@ namespace tordeno
                 if (string.IsNullOrEmpty(GlobalManage.loginInfo.Language))
                 {
                     // An empty stored language falls back to the default.
-                    Properties.ResourceStrings.UpdateLocalLanguage(GlobalManage.DefaultSystemLanguage);
+                    tordeno.Properties.ResourceStrings.UpdateLocalLanguage(GlobalManage.DefaultSystemLanguage);
                 }
                 else
                 {
                   
                     //切换语言
-                    Properties.ResourceStrings.UpdateLocalLanguage(GlobalManage.loginInfo.Language);
+                    tordeno.Properties.ResourceStrings.UpdateLocalLanguage(GlobalManage.loginInfo.Language);
                 }
 
 

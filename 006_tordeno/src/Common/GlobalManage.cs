@@ -439,21 +439,21 @@ namespace tordeno.Common
                 videoWatermak = videoTextWatermark.Data.text;
             }
 
-            RecordManger.VideoLevel levelType = RecordManger.VideoLevel.低;
+            RecordManger.VideoLevel levelType = RecordManger.VideoLevel.Low;
             var level = config.GetValue(GlobalManage.configs, "video_level");
             if (level.Succeed)
             {
                 if (level.Data.ToInt(0) == 1)
                 {
-                    levelType = RecordManger.VideoLevel.低;
+                    levelType = RecordManger.VideoLevel.Low;
                 }
                 else if (level.Data.ToInt(0) == 2)
                 {
-                    levelType = RecordManger.VideoLevel.中;
+                    levelType = RecordManger.VideoLevel.Normal;
                 }
                 else if (level.Data.ToInt(0) == 3)
                 {
-                    levelType = RecordManger.VideoLevel.高;
+                    levelType = RecordManger.VideoLevel.High;
                 }
             }
             if (recordingScreenType == erecording_screen_type.推流)
@@ -542,7 +542,7 @@ namespace tordeno.Common
                 var devices = recordManger.GetAudioDevices();
                 if (currentAudioInput == eaudio_input.仅系统声音)
                 {
-                    systemSound = devices.Where(e => e.audioType == RecordManger.AudioType.SystemSound).Select(e => e.audioName).FirstOrDefault();
+                    systemSound = devices.Where(e => e.audioType == RecordManger.AudioType.system).Select(e => e.audioName).FirstOrDefault();
                     if (string.IsNullOrEmpty(systemSound))
                     {
                         return new BaseReturnModel(false, "您没有系统声音");
@@ -550,7 +550,7 @@ namespace tordeno.Common
                 }
                 else if (currentAudioInput == eaudio_input.仅麦克风)
                 {
-                    microphone = devices.Where(e => e.audioType == RecordManger.AudioType.Microphone).Select(e => e.audioName).FirstOrDefault();
+                    microphone = devices.Where(e => e.audioType == RecordManger.AudioType.mic).Select(e => e.audioName).FirstOrDefault();
                     if (string.IsNullOrEmpty(microphone))
                     {
                         return new BaseReturnModel(false, "您没有麦克风");
@@ -558,12 +558,12 @@ namespace tordeno.Common
                 }
                 else if (currentAudioInput == eaudio_input.麦克风和系统声音)
                 {
-                    systemSound = devices.Where(e => e.audioType == RecordManger.AudioType.SystemSound).Select(e => e.audioName).FirstOrDefault();
+                    systemSound = devices.Where(e => e.audioType == RecordManger.AudioType.system).Select(e => e.audioName).FirstOrDefault();
                     if (string.IsNullOrEmpty(systemSound))
                     {
                         return new BaseReturnModel(false, "您没有系统声音");
                     }
-                    microphone = devices.Where(e => e.audioType == RecordManger.AudioType.Microphone).Select(e => e.audioName).FirstOrDefault();
+                    microphone = devices.Where(e => e.audioType == RecordManger.AudioType.mic).Select(e => e.audioName).FirstOrDefault();
                     if (string.IsNullOrEmpty(microphone))
                     {
                         return new BaseReturnModel(false, "您没有麦克风");

@@ -41,4 +41,6 @@ namespace tordeno.Properties
             GlobalManage.WriteConfig(Common.Enum.SystemParamNode.Language.ToString(), languageName);
         }
     }
+
+    public class Rs : ResourceStrings { }
 }

@@ -12,11 +12,7 @@ using tordeno.Common;
 using tordeno.Common.Enum;
 using tordeno.Controls;
 using tordeno.Model;
-using tordeno.Model.Message;
-using tordeno.Mqtt;
 using tordeno.ViewModel;
-using tordeno.Windows;
-using tordeno.Biz;
 
 namespace tordeno.UserControls
 {

@@ -30,9 +30,9 @@ namespace tordeno.View
 
         public CountDownWindow()
         {
-            // Returns before InitializeComponent when not recording, so the window gets no
-            // content, owner or timer.
-            if (GlobalManage.recordManger.GetRecordStatus() != StatusType.Recording)
+            // Returns before InitializeComponent when the recorder is not idle, so the window gets
+            // no content, owner or timer.
+            if (GlobalManage.recordManger.GetRecordStatus() != StatusType.stoped)
             {
                 Message.Show(ResourceStrings.GetValueByKey("Msg_RecordingNotStart"), false);
                 return;

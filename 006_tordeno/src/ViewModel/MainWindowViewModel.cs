@@ -1414,7 +1414,7 @@ namespace tordeno.ViewModel
                 client_version = GlobalManage.deviceInfo.version,
                 client_id = GlobalManage.deviceInfo.mac,
 
-            }, GlobalManage.baseServerUrl + "/isRemind", Method.POST);
+            }, GlobalManage.baseServerUrl + "/isRemind", RestSharp.Method.POST);
             if(isRenewRsult != null && isRenewRsult.Succeed)
             {
                 if(worker!=null)
@@ -1451,7 +1451,7 @@ namespace tordeno.ViewModel
                     user_id = GlobalManage.loginInfo.userId,
                     client_version = GlobalManage.deviceInfo.version,
                     client_id = GlobalManage.deviceInfo.mac,
-                }, GlobalManage.baseServerUrl + "/remind_renew", Method.POST);
+                }, GlobalManage.baseServerUrl + "/remind_renew", RestSharp.Method.POST);
                 if (getResult != null && getResult.Succeed)
                 {
                     // Result is set only here. Returning before this point leaves it null, and the

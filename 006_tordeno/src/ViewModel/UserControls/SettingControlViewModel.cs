@@ -6,7 +6,7 @@ using System.Linq;
 using System.Windows;
 using tordeno.Common;
 using tordeno.Model;
-using RecordManaged.RecordManger;
+using static RecordManaged.RecordManger;
 using TelvoVik;
 using GarbeRel;
 using tordeno.Common.Converter;
@@ -416,8 +416,8 @@ namespace tordeno.ViewModel.UserControls
             var list = GlobalManage.recordManger.GetAudioDevices();
             // A device kind counts as present when at least one device of that type has a non-null
             // name. These two flags decide which voice modes are enabled.
-            bool checkAudio = list.Where(e => e.audioType == AudioType.AudioInput).Select(e => e.audioName).FirstOrDefault() != null;
-            bool checkOutput = list.Where(e => e.audioType == AudioType.AudioOutput).Select(e => e.audioName).FirstOrDefault() != null;
+            bool checkAudio = list.Where(e => e.audioType == AudioType.mic).Select(e => e.audioName).FirstOrDefault() != null;
+            bool checkOutput = list.Where(e => e.audioType == AudioType.system).Select(e => e.audioName).FirstOrDefault() != null;
             // The camera mode is enabled only when at least one camera device is reported.
             bool existCamera = GlobalManage.recordManger.GetCameraDevices().Count > 0;
 

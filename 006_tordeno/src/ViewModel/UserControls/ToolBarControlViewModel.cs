@@ -265,7 +265,7 @@ namespace tordeno.ViewModel.UserControls
             // The flag flips even with no active device; otherwise it goes to the first active
             // capture device only.
             MicrophoneMute = !MicrophoneMute;
-            MMDeviceCollection devices = new MMDeviceEnumerator().EnumerateAudioEndPoints(dataFlow: DataFlow.Capture, stateMask: DeviceState.Active);
+            MMDeviceCollection devices = new MMDeviceEnumerator().EnumerateAudioEndPoints(dataFlow: DataFlow.Capture, dwStateMask: DeviceState.Active);
 
             if (devices.Count > 0)
             {
@@ -282,7 +282,7 @@ namespace tordeno.ViewModel.UserControls
             // Same as the microphone: the flag flips, and only the first active render device is
             // muted.
             SystemVoiceMute = !SystemVoiceMute;
-            MMDeviceCollection devices = new MMDeviceEnumerator().EnumerateAudioEndPoints(dataFlow: DataFlow.Render, stateMask: DeviceState.Active);
+            MMDeviceCollection devices = new MMDeviceEnumerator().EnumerateAudioEndPoints(dataFlow: DataFlow.Render, dwStateMask: DeviceState.Active);
 
             if (devices.Count > 0)
             {
@@ -319,7 +319,7 @@ namespace tordeno.ViewModel.UserControls
             if (IsRecording)
                 return;
             var status = GlobalManage.recordManger.GetRecordStatus();
-            if (status != RecordManaged.RecordManger.StatusType.Success)
+            if (status != RecordManaged.RecordManger.StatusType.stoped)
             {
                 Message.Show(Properties.ResourceStrings.GetValueByKey("Msg_WaitAreStored"), false);
                 return;
@@ -336,7 +336,7 @@ namespace tordeno.ViewModel.UserControls
             {
                 // This test always holds here, since any other status returned above; answering No
                 // lets a non-member record under the limit in Timer_Tick.
-                if (status == RecordManaged.RecordManger.StatusType.Success)
+                if (status == RecordManaged.RecordManger.StatusType.stoped)
                 {
                     if (Message.Show(Properties.ResourceStrings.GetValueByKey("Msg_OpenVip"), Properties.ResourceStrings.GetValueByKey("Msg_Title_Info"), MessageButton.YesNo, false) == true)
                     {
@@ -397,11 +397,11 @@ namespace tordeno.ViewModel.UserControls
             // Status is read again because the countdown may have changed it since the check at
             // the top.
             status = GlobalManage.recordManger.GetRecordStatus();
-            if (status == RecordManaged.RecordManger.StatusType.Stopped)
+            if (status == RecordManaged.RecordManger.StatusType.stoped)
             {
                 IsRecording = false;
             }
-            else if (status == RecordManaged.RecordManger.StatusType.Recording)
+            else if (status == RecordManaged.RecordManger.StatusType.recording)
             {
                 IsRecording = true;
             }
@@ -466,7 +466,7 @@ namespace tordeno.ViewModel.UserControls
         /// <param name="value"></param>
         public void MicrophoneChanged(int value)
         {
-            MMDeviceCollection devices = new MMDeviceEnumerator().EnumerateAudioEndPoints(dataFlow: DataFlow.Capture, stateMask: DeviceState.Active);
+            MMDeviceCollection devices = new MMDeviceEnumerator().EnumerateAudioEndPoints(dataFlow: DataFlow.Capture, dwStateMask: DeviceState.Active);
 
             if (devices.Count > 0)
             {
@@ -507,7 +507,7 @@ namespace tordeno.ViewModel.UserControls
         /// <param name="value"></param>
         public void VoiceChanged(int value)
         {
-            MMDeviceCollection devices = new MMDeviceEnumerator().EnumerateAudioEndPoints(dataFlow: DataFlow.Render, stateMask: DeviceState.Active);
+            MMDeviceCollection devices = new MMDeviceEnumerator().EnumerateAudioEndPoints(dataFlow: DataFlow.Render, dwStateMask: DeviceState.Active);
 
             if (devices.Count > 0)
             {
@@ -583,13 +583,13 @@ namespace tordeno.ViewModel.UserControls
 
         private void RecordManger_OnStatus(RecordManaged.RecordManger.StatusType type, string filePath, string tag)
         {
-            if (type == RecordManaged.RecordManger.StatusType.Recording)
+            if (type == RecordManaged.RecordManger.StatusType.started)
             {
                 // The timer starts only on this Recording event, not in Record, so counting begins
                 // when the recorder reports it is running.
                 this.Timer.Start();
             }
-            else if (type == RecordManaged.RecordManger.StatusType.Success)
+            else if (type == RecordManaged.RecordManger.StatusType.stoped)
             {
                 // The work is posted to the application Dispatcher so the timer, bindings and
                 // windows are touched on the UI thread, whichever thread raises the event.
@@ -624,7 +624,7 @@ namespace tordeno.ViewModel.UserControls
                     GlobalManage.reportLog(ereport_log_type.录屏推流, string.Format("时长 {0}", DateTime.Now - GlobalManage.startTime));
                 }
             }
-            else if (type == RecordManaged.RecordManger.StatusType.NullPath || type == RecordManaged.RecordManger.StatusType.NullStream)
+            else if (type == RecordManaged.RecordManger.StatusType.error_dir || type == RecordManaged.RecordManger.StatusType.error)
             {
                 // Only screen recordings that fail within 10 seconds of start are restarted; each
                 // restart raises restartRecordCount, and retries stop once it passes 1.
@@ -665,7 +665,7 @@ namespace tordeno.ViewModel.UserControls
         {
             MMDeviceEnumerator audioEndPointEnum = new MMDeviceEnumerator();
             //获取扬声器  
-            MMDeviceCollection speakers = audioEndPointEnum.EnumerateAudioEndPoints(dataFlow: DataFlow.Render, stateMask: DeviceState.Active);
+            MMDeviceCollection speakers = audioEndPointEnum.EnumerateAudioEndPoints(dataFlow: DataFlow.Render, dwStateMask: DeviceState.Active);
             if (speakers.Count > 0)
             {
                 MMDevice speaker = speakers[0];
@@ -674,7 +674,7 @@ namespace tordeno.ViewModel.UserControls
                 this.SystemVoice = Convert.ToInt16(speaker.AudioEndpointVolume.MasterVolumeLevelScalar * 100);
             }
             //获取麦克  
-            MMDeviceCollection microphone = audioEndPointEnum.EnumerateAudioEndPoints(dataFlow: DataFlow.Capture, stateMask: DeviceState.Active);
+            MMDeviceCollection microphone = audioEndPointEnum.EnumerateAudioEndPoints(dataFlow: DataFlow.Capture, dwStateMask: DeviceState.Active);
             if (microphone.Count > 0)
             {
                 MMDevice micro = microphone[0];
