@@ -269,7 +269,7 @@ namespace RecordServer
                 return Reply.Fail("payType must be 1 or 2");
             }
             JObject order = new JObject();
-            order["orderId"] = Orders.Count + 1;
+            order["orderNo"] = (Orders.Count + 1).ToString();
             order["userId"] = account.Id;
             order["userName"] = account.Email;
             order["payType"] = payType;
@@ -277,7 +277,7 @@ namespace RecordServer
             order["paid"] = false;
             order["time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             Orders.Add(order);
-            Console.WriteLine("order " + order["orderId"] + " created unpaid; no payment is taken here");
+            Console.WriteLine("order " + order["orderNo"] + " created unpaid; no payment is taken here");
             return Reply.Ok(order);
         }
     }
