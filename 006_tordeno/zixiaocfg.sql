@@ -67,7 +67,6 @@ INSERT INTO config (name, value) VALUES ('user_info', '{}');
 INSERT INTO config (name, value) VALUES ('update_login_time', '');
 INSERT INTO config (name, value) VALUES ('loginPwd', '');
 INSERT INTO config (name, value) VALUES ('newVersionFile', '');
-INSERT INTO config (name, value) VALUES ('SaveFolder', '');
 INSERT INTO config (name, value) VALUES ('lastBuyRemindTime', '');
 INSERT INTO config (name, value) VALUES ('IsExit', 'False');
 INSERT INTO config (name, value) VALUES ('IsPrompt', 'False');

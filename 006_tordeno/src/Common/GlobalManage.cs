@@ -415,7 +415,7 @@ namespace tordeno.Common
             }
             //视频格式
             var tmpResult = DataBase.GetDatas<video_files_format>("select * from video_files_format", dbConnectString, providerName);
-            if (tmpResult.Succeed && resultConfig.Data != null)
+            if (tmpResult.Succeed && tmpResult.Data != null)
             {
                 video_files_formats = tmpResult.Data;
             }
@@ -467,7 +467,7 @@ namespace tordeno.Common
 
             string videoExtension = ".mp4"; 
             var ve = config.GetValue(GlobalManage.configs, "video_files_format"); 
-            if (level.Succeed)
+            if (ve.Succeed)
             {
                string ct = video_files_formats.Where(e => e.id == ve.Data.ToInt(0)).Select(e => e.suffix).FirstOrDefault();
                 if (!string.IsNullOrEmpty(ct))
@@ -826,7 +826,7 @@ namespace tordeno.Common
             {
                 mac = mac,
                 cpu = processorId,
-                cpus = macs,
+                cpus = processorIds,
                 userId = loginInfo.userId,
                 version = deviceInfo.version,
                 operatingSystem = deviceInfo.operatingSystem
@@ -1009,7 +1009,7 @@ namespace tordeno.Common
             }
             if (updateLoginTime.HasValue)
             {
-                config.SetValue("update_login_time", updateLoginTime.Value.ToString("yyyy-MM-dd HH:mm:ss"), configs.Where(e => e.name == "login_time").FirstOrDefault());
+                config.SetValue("update_login_time", updateLoginTime.Value.ToString("yyyy-MM-dd HH:mm:ss"), configs.Where(e => e.name == "update_login_time").FirstOrDefault());
             }
             config.SetValue("user_info", JsonConvert.SerializeObject(userInfo), configs.Where(e => e.name == "user_info").FirstOrDefault());
             config.SetValue("username", username, configs.Where(e => e.name == "username").FirstOrDefault());
@@ -1024,7 +1024,7 @@ namespace tordeno.Common
             config.SetValue("islogin", "", configs.Where(e => e.name == "islogin").FirstOrDefault());
             config.SetValue("user_title", "", configs.Where(e => e.name == "user_title").FirstOrDefault());
             config.SetValue("login_time", "", configs.Where(e => e.name == "login_time").FirstOrDefault());
-            config.SetValue("update_login_time", "", configs.Where(e => e.name == "login_time").FirstOrDefault());
+            config.SetValue("update_login_time", "", configs.Where(e => e.name == "update_login_time").FirstOrDefault());
             config.SetValue("user_info", "{}", configs.Where(e => e.name == "user_info").FirstOrDefault());
             if (loginInfo.user_info.RegisterType == 2 || loginInfo.user_info.RegisterType == 3)
             {

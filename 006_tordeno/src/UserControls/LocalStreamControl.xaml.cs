@@ -257,7 +257,7 @@ namespace tordeno.UserControls
         public static bool UnZip(string zip, string folder)
         {
             var parent = System.IO.Path.GetDirectoryName(folder);
-            if (Directory.Exists(parent)) { Directory.CreateDirectory(parent); }
+            if (!Directory.Exists(parent)) { Directory.CreateDirectory(parent); }
             try
             {
                 var root = System.IO.Path.GetFullPath(folder);

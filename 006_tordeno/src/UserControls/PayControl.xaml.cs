@@ -73,7 +73,7 @@ namespace tordeno.UserControls
                 {
                     GlobalManage.loginInfo.user_info = data.user_info;
                     config.SetValue("user_info", GlobalManage.loginInfo.user_info != null ?
-                            Newtonsoft.Json.JsonConvert.SerializeObject(GlobalManage.loginInfo.user_info) : "{}", GlobalManage.configs.Where(c=>c.name == "").FirstOrDefault());
+                            Newtonsoft.Json.JsonConvert.SerializeObject(GlobalManage.loginInfo.user_info) : "{}", GlobalManage.configs.Where(c=>c.name == "user_info").FirstOrDefault());
                     ThreadPool.QueueUserWorkItem((a) =>
                     {
                         SynchronizationContext.SetSynchronizationContext(new System.Windows.Threading.DispatcherSynchronizationContext(System.Windows.Application.Current.Dispatcher));

@@ -27,7 +27,7 @@ namespace tordeno.UserControls
         #region 属性
         #region 全屏录制是否最小化
         public static readonly DependencyProperty IsMinProperty = DependencyProperty.Register("IsMin", typeof(bool), typeof(SettingCenterControl),
-          new PropertyMetadata(null));
+          new PropertyMetadata(false));
         public bool IsMin
         {
             get { return (bool)GetValue(IsMinProperty); }
@@ -36,7 +36,7 @@ namespace tordeno.UserControls
         #endregion
         #region 是否显示录制区域框
         public static readonly DependencyProperty IsShowRectProperty = DependencyProperty.Register("IsShowRect", typeof(bool), typeof(SettingCenterControl),
-        new PropertyMetadata(null));
+        new PropertyMetadata(false));
         public bool IsShowRect
         {
             get { return (bool)GetValue(IsShowRectProperty); }
@@ -45,7 +45,7 @@ namespace tordeno.UserControls
         #endregion
         #region 是否显示录制浮动小球
         public static readonly DependencyProperty IsShowBallWindowProperty = DependencyProperty.Register("IsShowBallWindow", typeof(bool), typeof(SettingCenterControl),
-        new PropertyMetadata(null));
+        new PropertyMetadata(false));
         public bool IsShowBallWindow
         {
             get { return (bool)GetValue(IsShowBallWindowProperty); }
@@ -54,7 +54,7 @@ namespace tordeno.UserControls
         #endregion
         #region 是否显示录制工具栏
         public static readonly DependencyProperty IsShowToolbarProperty = DependencyProperty.Register("IsShowToolbar", typeof(bool), typeof(SettingCenterControl),
-        new PropertyMetadata(null));
+        new PropertyMetadata(false));
         public bool IsShowToolbar
         {
             get { return (bool)GetValue(IsShowToolbarProperty); }
@@ -63,7 +63,7 @@ namespace tordeno.UserControls
         #endregion
         #region 是否录制到本地
         public static readonly DependencyProperty IsRecordToLocalProperty = DependencyProperty.Register("IsRecordToLocal", typeof(bool), typeof(SettingCenterControl),
-       new PropertyMetadata(null));
+       new PropertyMetadata(false));
         public bool IsRecordToLocal
         {
             get { return (bool)GetValue(IsRecordToLocalProperty); }
@@ -72,7 +72,7 @@ namespace tordeno.UserControls
         #endregion
         #region 是否录制鼠标点击效果
         public static readonly DependencyProperty IsRecordCursorProperty = DependencyProperty.Register("IsRecordCursor", typeof(bool), typeof(SettingCenterControl),
-        new PropertyMetadata(null));
+        new PropertyMetadata(false));
         public bool IsRecordCursor
         {
             get { return (bool)GetValue(IsRecordCursorProperty); }
@@ -321,7 +321,7 @@ namespace tordeno.UserControls
         private void btnOk_Click(object sender, RoutedEventArgs args)
         {
             //退出方式：是否直接退出
-            config.SetValue("IsExit", (!IsMin).ToString(), GlobalManage.configs.Where(e => e.name == "logout_type").FirstOrDefault());
+            config.SetValue("IsExit", (!IsMin).ToString(), GlobalManage.configs.Where(e => e.name == "IsExit").FirstOrDefault());
             //是否显示浮动小球
             config.SetValue("show_floating_ball", IsShowBallWindow.ToString(), GlobalManage.configs.Where(e => e.name == "show_floating_ball").FirstOrDefault());
             //是否显示区域录制工具条

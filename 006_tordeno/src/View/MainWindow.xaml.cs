@@ -43,6 +43,9 @@ namespace tordeno.View
             VM = new MainWindowViewModel();
             this.DataContext = VM;
             InitializeComponent();
+            // The tray menu is loaded now, so its btnStop is set before a recording changes it.
+            this.FindResource("NotificationMenu");
+            this.Closed += (s, e) => VM.ApplicationExit();
             InitializeMenuItem();
             InitializeHotKey();
             InitializeAutoTask();

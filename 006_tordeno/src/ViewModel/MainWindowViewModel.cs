@@ -671,9 +671,7 @@ namespace tordeno.ViewModel
         /// </summary>
         public void SystemExit()
         {
-            GlobalManage.reportLog(ereport_log_type.关闭程序, string.Format("使用时长{0}", DateTime.Now - GlobalManage.openTime));
-            // This exit path skips ApplicationExit, so the record and voice modes are not saved
-            // and KeyCastOW is not closed.
+            ApplicationExit();
             Environment.Exit(0);
         }
 
@@ -1255,7 +1253,7 @@ namespace tordeno.ViewModel
         /// </summary>
         private void InitializeData()
         {
-            GlobalManage.workPath = GlobalManage.configs.GetValue("SaveFolder").Data;
+            GlobalManage.workPath = GlobalManage.configs.GetValue("Folder").Data;
 
             if (!Directory.Exists(GlobalManage.workPath))
             {
@@ -1266,7 +1264,7 @@ namespace tordeno.ViewModel
                 GlobalManage.workPath = Path.Combine(drives[driveIndex].Name, "ZXVideoRecordCache");
                 // The fallback folder is saved so that later starts use it instead of recomputing
                 // it.
-                config.SetValue("SaveFolder", GlobalManage.workPath, GlobalManage.configs.Where(e => e.name == "SaveFolder").FirstOrDefault());
+                config.SetValue("Folder", GlobalManage.workPath, GlobalManage.configs.Where(e => e.name == "Folder").FirstOrDefault());
             }
             // This check runs after the fallback as well, so a configured folder that is missing
             // is created too.

@@ -40,6 +40,7 @@ namespace tordeno.ViewModel.UserControls
                 if (currentRecordMode == value)
                     return;
                 currentRecordMode = value;
+                if (value != null) GlobalManage.currentRecordType = (erecord_type)value.Id;
                 OnPropertyChanged("CurrentRecordMode");
             }
         }
@@ -68,6 +69,7 @@ namespace tordeno.ViewModel.UserControls
                 if (currentVoiceMode == value)
                     return;
                 currentVoiceMode = value;
+                if (value != null) GlobalManage.currentAudioInput = (eaudio_input)value.Id;
                 OnPropertyChanged("CurrentVoiceMode");
             }
         }
