@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-using System.Windows.Media;
 using tordeno.Common.Enum;
 
 namespace tordeno.View
@@ -27,37 +26,7 @@ namespace tordeno.View
             txtContent.Text = message;
             cbCheck.Content = checkBoxText;
 
-            switch (type)
-            {
-                case MessageType.Success:
-                    txtIcon.Text = "✓";
-                    txtIcon.Foreground = Brushes.Green;
-                    break;
-                case MessageType.Error:
-                    txtIcon.Text = "✕";
-                    txtIcon.Foreground = Brushes.Red;
-                    break;
-                default:
-                    txtIcon.Text = "i";
-                    txtIcon.Foreground = Brushes.SteelBlue;
-                    break;
-            }
-
-            switch (button)
-            {
-                case MessageButton.YesNo:
-                    btnOk.Content = Properties.ResourceStrings.GetValueByKey("Btn_Yes");
-                    btnCancel.Content = Properties.ResourceStrings.GetValueByKey("Btn_No");
-                    break;
-                case MessageButton.Ok:
-                    btnOk.Content = Properties.ResourceStrings.GetValueByKey("Btn_Confirm");
-                    btnCancel.Visibility = Visibility.Collapsed;
-                    break;
-                default:
-                    btnOk.Content = Properties.ResourceStrings.GetValueByKey("Btn_Confirm");
-                    btnCancel.Content = Properties.ResourceStrings.GetValueByKey("Btn_Cancel");
-                    break;
-            }
+            MessageWindow.SetLook(txtIcon, btnOk, btnCancel, type, button);
         }
 
         private void Grid_MouseDown(object sender, MouseButtonEventArgs e)

@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using tordeno.Common.Enum;
@@ -17,6 +18,14 @@ namespace tordeno.View
             txtTitle.Text = title;
             txtContent.Text = content;
 
+            SetLook(txtIcon, btnOk, btnCancel, type, button);
+        }
+
+        /// <summary>
+        /// 按消息类型设置图标，按按钮类型设置两个按钮的文字（MessageCheckBoxWindow 共用）
+        /// </summary>
+        internal static void SetLook(TextBlock txtIcon, Button btnOk, Button btnCancel, MessageType type, MessageButton button)
+        {
             switch (type)
             {
                 case MessageType.Success:
