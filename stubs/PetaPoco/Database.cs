@@ -246,7 +246,7 @@ namespace PetaPoco
         }
 
         /// <summary>
-        /// Page number page (from 1; 0 counts as 1) with the totals of the whole query.
+        /// The totals of the whole query in pages of itemsPerPage (DataBase reads only these).
         /// </summary>
         public Page<T> Page<T>(long page, long itemsPerPage, string sql)
         {
@@ -256,7 +256,6 @@ namespace PetaPoco
             {
                 TotalItems = totalItems,
                 TotalPages = totalItems / itemsPerPage + (totalItems % itemsPerPage > 0 ? 1 : 0),
-                Items = SkipTake<T>(Math.Max(page - 1, 0) * itemsPerPage, itemsPerPage, sql),
             };
         }
 

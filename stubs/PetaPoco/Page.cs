@@ -1,14 +1,10 @@
-// Stand-in for PetaPoco's Page<T> (library not served): one page of a query and its totals.
+// Stand-in for PetaPoco's Page<T> (library not served): the totals of a paged query.
 namespace PetaPoco
 {
-    using System.Collections.Generic;
-
     public class Page<T>
     {
         public long TotalItems { get; set; }
 
         public long TotalPages { get; set; }
-
-        public List<T> Items { get; set; }
     }
 }

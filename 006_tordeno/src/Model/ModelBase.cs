@@ -64,14 +64,8 @@ namespace tordeno.Model
             {
                 return 0;
             }
-            var flags = BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase;
-            var property = model.GetType().GetProperty(primaryKey, flags);
-            if (property != null)
-            {
-                return property.GetValue(model, null).ToInt(0);
-            }
-            var field = model.GetType().GetField(primaryKey, flags);
-            return field != null ? field.GetValue(model).ToInt(0) : 0;
+            var property = model.GetType().GetProperty(primaryKey, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+            return property != null ? property.GetValue(model, null).ToInt(0) : 0;
         }
     }
 }
