@@ -52,6 +52,9 @@ CREATE TABLE video_level (
 
 INSERT INTO video_files_format (id, name, suffix) VALUES (1, 'MP4', '.mp4');
 
+INSERT INTO push_streams (id, title, url, password, isLocal, helpId, updateDate) VALUES (1, '网络推流', '', '', 0, 0, '');
+INSERT INTO push_streams (id, title, url, password, isLocal, helpId, updateDate) VALUES (2, '本地推流', '', '', 1, 0, '');
+
 INSERT INTO video_level (id, title) VALUES (1, '低');
 INSERT INTO video_level (id, title) VALUES (2, '正常');
 INSERT INTO video_level (id, title) VALUES (3, '高');

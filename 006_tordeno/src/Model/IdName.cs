@@ -17,7 +17,7 @@ namespace tordeno.Model
         /// <summary>
         /// 是否可选
         /// </summary>
-        public bool Enabled { get; set; }
+        public bool Enabled { get; set; } = true;
 
         /// <summary>
         /// 推流平台：是否本地推流

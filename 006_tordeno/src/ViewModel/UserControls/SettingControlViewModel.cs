@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using tordeno.Common;
+using tordeno.Common.Enum;
 using tordeno.Model;
 using static RecordManaged.RecordManger;
 using TelvoVik;
@@ -270,6 +271,9 @@ namespace tordeno.ViewModel.UserControls
             // so MainWindowVM can reach it by that point.
             MainWindowVM.SettingVM = this;
             InitializeCommand();
+            // The modes saved at the last exit (their Ids equal the enum values); a missing row keeps the defaults.
+            GlobalManage.currentRecordType = (erecord_type)config.GetValue(GlobalManage.configs, SystemParamNode.RecordMode.ToString()).Data.ToInt((int)GlobalManage.currentRecordType);
+            GlobalManage.currentAudioInput = (eaudio_input)config.GetValue(GlobalManage.configs, SystemParamNode.VoiceMode.ToString()).Data.ToInt((int)GlobalManage.currentAudioInput);
             InitializeData();
 
             // Names and icons come from localized resources, so the lists are rebuilt whenever the
