@@ -2,7 +2,7 @@
 // (005_report) and admin.screencast.example (006_tordeno). A plain HTTP server on this machine:
 // it prints each request and answers the endpoints in the table below from what was posted and
 // from what it was told before (kept in memory while it runs), and serves the packages it builds
-// for GET under /record/package/.
+// for GET under /record/package/ and orders' pay QR codes under /record/qrcode/.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -90,6 +90,11 @@ namespace RecordServer
             if (path.StartsWith(PackagePrefix) && request.HttpMethod == "GET")
             {
                 SendPackage(context, path.Substring(PackagePrefix.Length));
+                return;
+            }
+            if (path.StartsWith(PayCodePrefix) && request.HttpMethod == "GET")
+            {
+                SendPayCode(context, path.Substring(PayCodePrefix.Length));
                 return;
             }
 

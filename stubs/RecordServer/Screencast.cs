@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -37,6 +38,15 @@ namespace RecordServer
         static readonly Dictionary<string, string> Packages = new Dictionary<string, string>();
 
         static readonly Random random = new Random();
+
+        /// <summary>
+        /// What an order is for and costs (yuan): a new membership and a renewed one.
+        /// </summary>
+        const string Period = "12个月";
+
+        const decimal NewMoney = 98m, RenewMoney = 88m;
+
+        const string PayCodePrefix = "/record/qrcode/";
 
         /// <summary>
         /// getPackage: {name} (the database) or {fileName} (the nginx zip), userId, version, mac.
@@ -96,12 +106,38 @@ namespace RecordServer
         {
             string file;
             byte[] bytes = Packages.TryGetValue(name, out file) ? File.ReadAllBytes(file) : new byte[0];
-            context.Response.StatusCode = file == null ? 404 : 200;
-            context.Response.ContentType = "application/octet-stream";
+            Send(context, file == null ? 404 : 200, "application/octet-stream", bytes);
+        }
+
+        /// <summary>
+        /// GET /record/qrcode/N.png: the pay link of order N as a PNG QR code, drawn with
+        /// GarbeRel.QRCode (404 for an unknown order).
+        /// </summary>
+        static void SendPayCode(HttpListenerContext context, string name)
+        {
+            JObject order = Orders.FirstOrDefault(o => (string)o["orderNo"] + ".png" == name);
+            var image = order == null ? null : GarbeRel.QRCode.CreateImage((string)order["payLink"]);
+            byte[] bytes = new byte[0];
+            if (image != null && image.Succeed)
+            {
+                using (MemoryStream stream = new MemoryStream())
+                {
+                    image.Data.Save(stream, ImageFormat.Png);
+                    image.Data.Dispose();
+                    bytes = stream.ToArray();
+                }
+            }
+            Send(context, bytes.Length == 0 ? 404 : 200, "image/png", bytes);
+        }
+
+        static void Send(HttpListenerContext context, int status, string contentType, byte[] bytes)
+        {
+            context.Response.StatusCode = status;
+            context.Response.ContentType = contentType;
             context.Response.ContentLength64 = bytes.Length;
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);
             context.Response.Close();
-            Console.WriteLine("-> " + context.Response.StatusCode + " " + bytes.Length + " bytes");
+            Console.WriteLine("-> " + status + " " + bytes.Length + " bytes");
         }
 
         /// <summary>
@@ -253,8 +289,9 @@ namespace RecordServer
 
         /// <summary>
         /// createOrder: {userName, userId, payType (1 WeChat, 2 Alipay), isRenew, version, mac}.
-        /// Creates an unpaid order for the registered account and answers it. No payment is taken
-        /// and payFinish_userName is never published.
+        /// Creates an unpaid order for the registered account and answers it with what the pay page
+        /// shows: period, money, and codeUrl, the QR code of the order's pay link. No payment is
+        /// taken and payFinish_userName is never published.
         /// </summary>
         static Reply CreateOrder(JObject posted)
         {
@@ -275,6 +312,10 @@ namespace RecordServer
             order["payType"] = payType;
             order["isRenew"] = posted["isRenew"] != null && posted["isRenew"].Type == JTokenType.Boolean && (bool)posted["isRenew"];
             order["paid"] = false;
+            order["period"] = Period;
+            order["money"] = (bool)order["isRenew"] ? RenewMoney : NewMoney;
+            order["payLink"] = RequestHost + "/record/pay/" + order["orderNo"];
+            order["codeUrl"] = RequestHost + PayCodePrefix + order["orderNo"] + ".png";
             order["time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             Orders.Add(order);
             Console.WriteLine("order " + order["orderNo"] + " created unpaid; no payment is taken here");

@@ -446,6 +446,10 @@ namespace tordeno.ViewModel
         public void LanguageChanged()
         {
             CurrentLanguage = LocalizableResourceCulture.Culture.Name;
+            if (!GlobalManage.loginInfo.islogin)
+            {
+                UserName = Rs.GetValueByKey("Main_User");
+            }
         }
 
         /// <summary>
