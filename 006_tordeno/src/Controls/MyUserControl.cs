@@ -1,6 +1,9 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using GarbeRel;
+using tordeno.Common;
+using tordeno.Properties;
 using tordeno.ViewModel;
 
 namespace tordeno.Controls
@@ -41,6 +44,25 @@ namespace tordeno.Controls
                     button.Click += (s, a) => CloseView();
                 }
             }
+        }
+
+        /// <summary>
+        /// Shows why a server answer cannot be used and returns true: the service error when there
+        /// is no answer, the server's message (or the service error) when it failed or lacks its data.
+        /// </summary>
+        protected static bool Refused(BaseReturnModel result, bool dataMissing = false)
+        {
+            if (result == null)
+            {
+                Message.Show(Rs.GetValueByKey("Msg_ServiceError"), false);
+                return true;
+            }
+            if (!result.Succeed || dataMissing)
+            {
+                Message.Show(string.IsNullOrEmpty(result.Message) ? Rs.GetValueByKey("Msg_ServiceError") : result.Message, false);
+                return true;
+            }
+            return false;
         }
 
         /// <summary>

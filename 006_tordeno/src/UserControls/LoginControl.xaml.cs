@@ -80,17 +80,8 @@ namespace tordeno.UserControls
                 RestSharp.Method.POST,
                 null);
 
-            // A null result is shown as a service error.
-            if (loginResult == null)
+            if (Refused(loginResult, loginResult?.Data == null))
             {
-                Message.Show(Rs.GetValueByKey("Msg_ServiceError"), false);
-                return;
-            }
-            // A refused login shows the server message, or the service error text when there is
-            // none.
-            if (!loginResult.Succeed || loginResult.Data == null)
-            {
-                Message.Show(string.IsNullOrEmpty(loginResult.Message) ? Rs.GetValueByKey("Msg_ServiceError") : loginResult.Message, false);
                 return;
             }
 

@@ -134,14 +134,8 @@ namespace tordeno.UserControls
                 RestSharp.Method.POST,
                 null);
 
-            if (registerResult == null)
+            if (Refused(registerResult))
             {
-                Message.Show(Rs.GetValueByKey("Msg_ServiceError"), false);
-                return;
-            }
-            if (!registerResult.Succeed)
-            {
-                Message.Show(string.IsNullOrEmpty(registerResult.Message) ? Rs.GetValueByKey("Msg_ServiceError") : registerResult.Message, false);
                 return;
             }
 

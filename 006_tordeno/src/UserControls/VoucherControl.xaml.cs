@@ -79,14 +79,8 @@ namespace tordeno.UserControls
                 RestSharp.Method.POST,
                 null);
 
-            if (orderResult == null)
+            if (Refused(orderResult, orderResult?.Data == null))
             {
-                Message.Show(Rs.GetValueByKey("Msg_ServiceError"), false);
-                return;
-            }
-            if (!orderResult.Succeed || orderResult.Data == null)
-            {
-                Message.Show(string.IsNullOrEmpty(orderResult.Message) ? Rs.GetValueByKey("Msg_ServiceError") : orderResult.Message, false);
                 return;
             }
 
