@@ -129,9 +129,10 @@ namespace report
 				// and the catch below discards it.
 				request.Timeout = 300;
 
-				Stream stream = request.GetRequestStream();
-				stream.Write(by, 0, by.Length);
-				stream.Close();
+				using (Stream stream = request.GetRequestStream())
+				{
+					stream.Write(by, 0, by.Length);
+				}
 
 				using (WebResponse wr = request.GetResponse())
 				{
