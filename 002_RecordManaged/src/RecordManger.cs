@@ -103,7 +103,7 @@ namespace RecordManaged
         /// <summary>
         /// 文本水印字体名称
         /// </summary>
-        private string textWatermarkFontName = "Segeo UI";
+        private string textWatermarkFontName = "Segoe UI";
         public String TextWatermarkFontName
         {
             get { return textWatermarkFontName; }
@@ -227,40 +227,40 @@ namespace RecordManaged
                 if (OnStatus != null)
                 {
                     // Handlers see the tag and path of the recording that just changed state,
-                    // because the fields are cleared only after this call. State is reset only
-                    // when at least one handler is attached to OnStatus.
+                    // because the fields are cleared only after this call.
                     OnStatus((StatusType)status, recordTag, recordFilePath);
-                    switch ((StatusType)status)
-                    {
-                        case StatusType.stoped:
-                            isRecord = false;
-                            recordTag = "";
-                            recordFilePath = "";
-                            // outputFile holds the last text-watermark image written to the temp
-                            // folder. It is removed once the native side reports stopped, so it
-                            // must stay on disk for the whole recording.
-                            if (File.Exists(outputFile))
-                            {
-                                File.Delete(outputFile);
-                            }
-                            break;
-                        case StatusType.error:
-                            isRecord = false;
-                            recordTag = "";
-                            recordFilePath = "";
-                            break;
-                        case StatusType.error_dir:
-                            isRecord = false;
-                            recordTag = "";
-                            recordFilePath = "";
-                            break;
-                        case StatusType.started:
-                            Task task = new Task(delegate
-                            {
-                            });
-                            task.Start();
-                            break;
-                    }
+                }
+                // State is reset whether or not a handler is attached to OnStatus.
+                switch ((StatusType)status)
+                {
+                    case StatusType.stoped:
+                        isRecord = false;
+                        recordTag = "";
+                        recordFilePath = "";
+                        // outputFile holds the last text-watermark image written to the temp
+                        // folder. It is removed once the native side reports stopped, so it
+                        // must stay on disk for the whole recording.
+                        if (File.Exists(outputFile))
+                        {
+                            File.Delete(outputFile);
+                        }
+                        break;
+                    case StatusType.error:
+                        isRecord = false;
+                        recordTag = "";
+                        recordFilePath = "";
+                        break;
+                    case StatusType.error_dir:
+                        isRecord = false;
+                        recordTag = "";
+                        recordFilePath = "";
+                        break;
+                    case StatusType.started:
+                        Task task = new Task(delegate
+                        {
+                        });
+                        task.Start();
+                        break;
                 }
             };
 
@@ -293,7 +293,7 @@ namespace RecordManaged
                 var process = System.Diagnostics.Process.GetProcesses();
                 foreach (var item in process)
                 {
-                    if (item.ProcessName.Contains("RecordThread.exe"))
+                    if (item.ProcessName.Contains("RecordThread"))
                     {
                         isRecording = true;
                         break;
