@@ -90,9 +90,8 @@ namespace tordeno
 
 
                 var mainWindow = new MainWindow();
-                // The stored value is used here even when it is empty and the default language was
-                // applied.
-                mainWindow.VM.CurrentLanguage = GlobalManage.loginInfo.Language;
+                // The language applied above: the stored one, or the default when it is empty.
+                mainWindow.VM.CurrentLanguage = string.IsNullOrEmpty(GlobalManage.loginInfo.Language) ? GlobalManage.DefaultSystemLanguage : GlobalManage.loginInfo.Language;
                 mainWindow.Show();
 
                 // Reported only when every step above succeeded; any failure goes to the catch
@@ -104,6 +103,8 @@ namespace tordeno
                 MessageBox.Show(ex.Message);
 
                 GlobalManage.reportLog(ereport_log_type.程序报错, "程序启动失败 " + ex.StackTrace);
+                // No window is left open, so the program ends instead of running hidden.
+                Application.Current.Shutdown();
             }
         }
 

@@ -344,8 +344,8 @@ namespace tordeno.Common
                             while (length > 0)
                             {
                                 fs.Write(bArr, 0, length);
-                                length = stream.Read(bArr, 0, bArr.Length);
                                 progress += length;
+                                length = stream.Read(bArr, 0, bArr.Length);
 
                                 if (totalBytes > 0)
                                 {

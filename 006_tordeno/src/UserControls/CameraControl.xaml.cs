@@ -62,16 +62,16 @@ namespace tordeno.UserControls
 
         }
         /// <summary>
-        /// Frames arrive on the capture thread. Each one is marshalled to the UI thread, where it
-        /// is copied into a WPF image.
+        /// Frames arrive on the capture thread. Each one is copied and posted to the UI thread,
+        /// where the copy is turned into a WPF image; the capture thread does not wait for it.
         /// </summary>
         private void Player_NewFrame(object sender, ref System.Drawing.Bitmap image)
         {
-            DrawImage(image);
+            DrawImage((System.Drawing.Bitmap)image.Clone());
         }
         private void DrawImage(System.Drawing.Bitmap bmp)
         {
-            this.Dispatcher.Invoke(new Action(() =>
+            this.Dispatcher.BeginInvoke(new Action(() =>
             {
                 BitmapSource bmpSource;
                 try
@@ -84,6 +84,7 @@ namespace tordeno.UserControls
                     DeleteObject(ip);
                 }
                 catch { bmpSource = null; }
+                finally { bmp.Dispose(); }
             }));
         }
         public void CloseCamera()
@@ -91,7 +92,7 @@ namespace tordeno.UserControls
             if (player.IsRunning)
             {
                 // The capture is signalled to stop first, then WaitForStop runs on the UI
-                // dispatcher so that pending frame invokes can finish.
+                // dispatcher; frames are posted without waiting, so the capture thread can end.
                 player.SignalToStop();
 
                 Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(delegate

@@ -96,6 +96,10 @@ namespace tordeno.UserControls
         /// 当前MouseWheel控制的文本框
         /// </summary>
         private TextBox currentTextBox;
+        /// <summary>
+        /// 加减按钮的计时器已创建(再次加载时不再重复创建)
+        /// </summary>
+        private bool repeatersAdded;
         #endregion
 
         #region ----- 构造函数 -----
@@ -105,6 +109,11 @@ namespace tordeno.UserControls
         public CustomTime()
         {
             this.InitializeComponent();
+            // 默认为创建时的五分钟后(三部分取自同一时刻)
+            DateTime start = DateTime.Now.AddMinutes(5);
+            this.Hour = start.Hour;
+            this.Minute = start.Minute;
+            this.Second = start.Second;
             this.DataContext = this;
             this.Loaded +=CustomTime_Loaded;
         }
@@ -119,6 +128,11 @@ namespace tordeno.UserControls
         private void CustomTime_Loaded(object sender, RoutedEventArgs e)
         {
             RefreshTime();//刷新时间
+            if (repeatersAdded)
+            {
+                return;
+            }
+            repeatersAdded = true;
             //向上按钮
             Repeater(this.PART_UP, (t, num, reset) =>
             {

@@ -389,6 +389,7 @@ namespace tordeno.UserControls
                 // though this control's other changes are dropped.
                 GlobalManage.WriteConfig(SystemParamNode.Folder.ToString(), fbd.SelectedPath);
             }
+            fbd.Dispose();
         }
         #endregion
 
@@ -512,7 +513,7 @@ namespace tordeno.UserControls
                 CurrentOutputFormat = OutputFormatList.Where(e => e.Id == ObjectConvertHelper.ToInt(resultOutputFormat.Data)).FirstOrDefault();
                 if (CurrentOutputFormat == null)
                 {
-                    CurrentOutputFormat = OutputFormatList.First();
+                    CurrentOutputFormat = OutputFormatList.FirstOrDefault();
                 }
 
                 var resultImageSize = config.GetValue(GlobalManage.configs, "video_level");
@@ -522,7 +523,7 @@ namespace tordeno.UserControls
                 CurrentImageQuality = ImageQualityList.Where(e => e.Id == ObjectConvertHelper.ToInt(resultImageSize.Data)).FirstOrDefault();
                 if (CurrentImageQuality == null)
                 {
-                    CurrentImageQuality = ImageQualityList.First();
+                    CurrentImageQuality = ImageQualityList.FirstOrDefault();
                 }
             }
             else

@@ -162,9 +162,9 @@ namespace tordeno.View
         {
             if (e.ChangedButton == MouseButton.Left)
             {
-                // A left click toggles between hidden and shown. IsOpen tracks visibility only
-                // through ShowWindow and HideWindow, not through minimizing.
-                if (IsOpen)
+                // A left click hides a window in view; a hidden or minimized window is shown
+                // again in its last normal or maximized state.
+                if (IsOpen && this.WindowState != System.Windows.WindowState.Minimized)
                 {
                     HideWindow();
                 }
@@ -412,8 +412,12 @@ namespace tordeno.View
         public void HideWindow()
         {
             IsOpen = false;
-            // The state is captured before hiding, so a maximized window comes back maximized.
-            lastWindowState = this.WindowState;
+            // The state is captured before hiding, so a maximized window comes back maximized;
+            // a minimized one keeps the state it had before, so it comes back in view.
+            if (this.WindowState != System.Windows.WindowState.Minimized)
+            {
+                lastWindowState = this.WindowState;
+            }
             this.Hide();
         }
         /// <summary>

@@ -100,6 +100,7 @@ namespace tordeno.ViewModel.UserControls
                 if (isShowKey == value)
                     return;
                 isShowKey = value;
+                OnPropertyChanged("IsShowKey");
                 // Turning the overlay on starts KeyCastOW.exe from the application folder, but
                 // only if no process with that name is running and the file exists.
                 if (value)
@@ -140,7 +141,6 @@ namespace tordeno.ViewModel.UserControls
                     }
 
                 }
-                OnPropertyChanged("IsShowKey");
             }
         }
 
@@ -438,8 +438,8 @@ namespace tordeno.ViewModel.UserControls
             };
             // The mode is rebuilt by GetCurrentRecordMode rather than read from RecordModeList, so
             // the list entry is matched by Id. The selected item must be the same instance that
-            // sits in RecordModeList.
-            this.CurrentRecordMode = mode == null ? RecordModeList.First() : RecordModeList.Where(t => t.Id == mode.Id).SingleOrDefault();
+            // sits in RecordModeList; a mode not in the list (分屏录制) selects the first entry.
+            this.CurrentRecordMode = mode == null ? RecordModeList.First() : RecordModeList.Where(t => t.Id == mode.Id).SingleOrDefault() ?? RecordModeList.First();
 
             mode = GetCurrentVoiceMode();
             // Mode 1 needs both a microphone and system output, mode 2 only a microphone and mode

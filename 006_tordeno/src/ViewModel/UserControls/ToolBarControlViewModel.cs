@@ -484,12 +484,12 @@ namespace tordeno.ViewModel.UserControls
                 }
                 else
                 {
-                    // At zero or below the device mute flag is flipped, and above zero a muted
+                    // At zero or below the device is muted, and above zero a muted
                     // device is unmuted; the device state is then copied back so the bound flag
                     // follows it.
                     if (value <= 0)
                     {
-                        device.AudioEndpointVolume.Mute = !device.AudioEndpointVolume.Mute;
+                        device.AudioEndpointVolume.Mute = true;
                         MicrophoneMute = device.AudioEndpointVolume.Mute;
                     }
                     else if (value > 0 && device.AudioEndpointVolume.Mute == true)
@@ -525,7 +525,7 @@ namespace tordeno.ViewModel.UserControls
                 {
                     if (value <= 0)
                     {
-                        device.AudioEndpointVolume.Mute = !device.AudioEndpointVolume.Mute;
+                        device.AudioEndpointVolume.Mute = true;
                         SystemVoiceMute = device.AudioEndpointVolume.Mute;
                     }
                     else if (value > 0 && device.AudioEndpointVolume.Mute == true)
@@ -627,7 +627,8 @@ namespace tordeno.ViewModel.UserControls
             else if (type == RecordManaged.RecordManger.StatusType.error_dir || type == RecordManaged.RecordManger.StatusType.error)
             {
                 // Only screen recordings that fail within 10 seconds of start are restarted; each
-                // restart raises restartRecordCount, and retries stop once it passes 1.
+                // restart raises restartRecordCount, and retries stop once it passes 1. The restarted
+                // recording goes on, so only the message is posted.
                 if (GlobalManage.recordingScreenType == erecording_screen_type.录像 && (DateTime.Now - GlobalManage.startTime).TotalSeconds <= 10
                     && GlobalManage.restartRecordCount <= 1)
                 {
@@ -640,7 +641,6 @@ namespace tordeno.ViewModel.UserControls
                            p =>
                            {
                                Message.Show("录屏错误，重启启动", true);
-                               FinishRecord(null);
                            }, null);
                     });
                 }
