@@ -148,10 +148,7 @@ namespace TelvoVik
             {
                 db = db != null ? db : new Database(connectionStringName);//重用传入的db
                 var mPage = db.Page<T>(0, onePageCount, sql);
-                // This overload returns TotalPages rather than TotalItems. With the default
-                // onePageCount of 1 the two are equal, but a larger page size gives the page
-                // count.
-                return new BaseReturnModel<long>(true, string.Empty, mPage.TotalPages);
+                return new BaseReturnModel<long>(true, string.Empty, mPage.TotalItems);
             }
             catch (Exception e)
             {
@@ -774,16 +771,25 @@ namespace TelvoVik
                     }) + ")" + " VALUES (" + string.Join(",", cols.Select(e => e.Value.Item1).ToArray()) + ")";
 
                 // The command is created on db.Connection directly, so the shared connection must
-                // be open first. When the db came from a transaction, that connection is already
-                // in use.
+                // be open first, and is closed again after. When the db came from a transaction,
+                // that connection is already in use and stays open until the transaction ends.
                 db.OpenSharedConnection();
-
-                // Values are taken in the same dictionary order as the @n placeholders, so the nth
-                // argument binds to @n.
-                var args = cols.Select(e => e.Value.Item2).ToArray();
-                var cmd = db.CreateCommand(db.Connection, sql, args);
-                cmd.CommandText = sql;
-                var ret = cmd.ExecuteNonQuery();
+                int ret;
+                try
+                {
+                    // Values are taken in the same dictionary order as the @n placeholders, so the
+                    // nth argument binds to @n.
+                    var args = cols.Select(e => e.Value.Item2).ToArray();
+                    using (var cmd = db.CreateCommand(db.Connection, sql, args))
+                    {
+                        cmd.CommandText = sql;
+                        ret = cmd.ExecuteNonQuery();
+                    }
+                }
+                finally
+                {
+                    db.CloseSharedConnection();
+                }
 
                 // Success means exactly one row was inserted. Any other count is reported as a
                 // failure but still returned as the value.
@@ -995,15 +1001,25 @@ namespace TelvoVik
             // Key conditions are joined with AND, so all key parts must match the same row.
             var sql = "UPDATE " + TableName + " SET " + string.Join(",", newCol) + " where " + string.Join(" and ", wheres);
 
+            // Opened for the command and closed again after, as in InsertMultiKey.
             db.OpenSharedConnection();
+            int ret;
+            try
+            {
+                // The argument order must follow the numbering: SET values first, then key values
+                // in primaryCols order.
+                var args = cols.Select(e => e.Value.Item2).Concat(keyArgs).ToArray();
 
-            // The argument order must follow the numbering: SET values first, then key values in
-            // primaryCols order.
-            var args = cols.Select(e => e.Value.Item2).Concat(keyArgs).ToArray();
-
-            var cmd = db.CreateCommand(db.Connection, sql, args);
-            cmd.CommandText = sql;
-            var ret = cmd.ExecuteNonQuery();
+                using (var cmd = db.CreateCommand(db.Connection, sql, args))
+                {
+                    cmd.CommandText = sql;
+                    ret = cmd.ExecuteNonQuery();
+                }
+            }
+            finally
+            {
+                db.CloseSharedConnection();
+            }
 
             // Exactly one affected row counts as success. Zero or several rows return a failure
             // message together with the count.

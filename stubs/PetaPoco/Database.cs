@@ -78,7 +78,10 @@ namespace PetaPoco
             _sharedConnectionDepth++;
         }
 
-        private void CloseSharedConnection()
+        /// <summary>
+        /// Ends one use of the shared connection; the last one closes it.
+        /// </summary>
+        public void CloseSharedConnection()
         {
             if (--_sharedConnectionDepth == 0)
             {

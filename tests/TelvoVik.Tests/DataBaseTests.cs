@@ -158,10 +158,10 @@ namespace TelvoVik.Tests
         }
 
         [Fact]
-        public void GetDataCountOfSql_TotalItemsOrTotalPagesByOverload()
+        public void GetDataCountOfSql_GivesTotalItems()
         {
             Assert.Equal(5, DataBase.GetDataCount<item>(AllItems, _cs, Provider, 2).Data);
-            Assert.Equal(3, DataBase.GetDataCount<item>(AllItems, Name, 2).Data);
+            Assert.Equal(5, DataBase.GetDataCount<item>(AllItems, Name, 2).Data);
             Assert.Equal(5, DataBase.GetDataCount<item>(AllItems, Name).Data);
         }
 
@@ -236,6 +236,17 @@ namespace TelvoVik.Tests
             var notes = DataBase.RunSqlToList("select note from pair order by a, b", Name).Select(e => e[0]);
             Assert.Equal(new[] { "x", "z", "y" }, notes);
             Assert.False(DataBase.Update(new pair { a = 3, b = 3 }, "pair", "a,b", _cs, Provider).Succeed);
+        }
+
+        [Fact]
+        public void MultiKeyInsertAndUpdate_CloseTheSharedConnection()
+        {
+            var db = DataBase.CreateDbObject(Name);
+
+            Assert.True(DataBase.Insert(new pair { a = 1, b = 2, note = "x" }, "pair", "a,b", Name, db).Succeed);
+            Assert.Null(db.Connection);
+            Assert.True(DataBase.Update(new pair { a = 1, b = 2, note = "y" }, "pair", "a,b", Name, db).Succeed);
+            Assert.Null(db.Connection);
         }
 
         [Theory]
