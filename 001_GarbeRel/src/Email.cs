@@ -55,55 +55,64 @@ namespace GarbeRel
             {
                 // MailAddress throws on a null or malformed From, and the catch below turns that
                 // into a failed result.
-                MailMessage message = new MailMessage()
+                using (MailMessage message = new MailMessage()
                 {
                     From = new MailAddress(obj.From),
                     Priority = obj.Priority,
                     IsBodyHtml = obj.IsBodyHtml,
                     Subject = obj.Subject,
                     Body = obj.Body,
-                };
-
-                foreach (var to in obj.To)
+                })
+                // Mono's MailMessage.Dispose leaves the attachments' files open, so they are disposed too.
+                using (message.Attachments)
                 {
-                    // Blank entries are skipped so a list padded with empty strings still sends. A
-                    // malformed non-empty address throws and aborts the whole send.
-                    if (string.IsNullOrEmpty(to)) continue;
-                    message.To.Add(new MailAddress(to));
-                }
+                    foreach (var to in obj.To)
+                    {
+                        // Blank entries are skipped so a list padded with empty strings still sends. A
+                        // malformed non-empty address throws and aborts the whole send.
+                        if (string.IsNullOrEmpty(to)) continue;
+                        message.To.Add(new MailAddress(to));
+                    }
 
-                foreach (var cc in obj.CC)
-                {
-                    if (string.IsNullOrEmpty(cc)) continue;
-                    message.CC.Add(new MailAddress(cc));
-                }
+                    foreach (var cc in obj.CC)
+                    {
+                        if (string.IsNullOrEmpty(cc)) continue;
+                        message.CC.Add(new MailAddress(cc));
+                    }
 
-                foreach (var bcc in obj.Bcc)
-                {
-                    if (string.IsNullOrEmpty(bcc)) continue;
-                    message.Bcc.Add(new MailAddress(bcc));
-                }
+                    foreach (var bcc in obj.Bcc)
+                    {
+                        if (string.IsNullOrEmpty(bcc)) continue;
+                        message.Bcc.Add(new MailAddress(bcc));
+                    }
 
-                foreach (var attach in obj.Attachments)
-                {
-                    if (string.IsNullOrEmpty(attach)) continue;
-                    // Attachment opens the file here, so a missing path fails before any
-                    // connection is made.
-                    message.Attachments.Add(new Attachment(attach));
-                }
+                    foreach (var attach in obj.Attachments)
+                    {
+                        if (string.IsNullOrEmpty(attach)) continue;
+                        // Attachment opens the file here, so a missing path fails before any
+                        // connection is made.
+                        message.Attachments.Add(new Attachment(attach));
+                    }
 
-                SmtpClient client = new SmtpClient(obj.SmtpHost);
-                client.UseDefaultCredentials = obj.UseDefaultCredentials;
-                // Credentials are always set, even when UseDefaultCredentials is true.
-                client.Credentials = new NetworkCredential(obj.Username, obj.Password);
-                client.DeliveryMethod = SmtpDeliveryMethod.Network;
-                client.EnableSsl = obj.isUseSsl;
-                // Zero or negative keeps the port SmtpClient picked by default.
-                if (obj.Port > 0)
-                {
-                    client.Port = obj.Port;
+                    using (SmtpClient client = new SmtpClient(obj.SmtpHost))
+                    {
+                        client.UseDefaultCredentials = obj.UseDefaultCredentials;
+                        // Credentials are set unless UseDefaultCredentials is true with no user name
+                        // and password, which would replace the default credentials with empty ones.
+                        if (obj.UseDefaultCredentials == false || string.IsNullOrEmpty(obj.Username) == false || string.IsNullOrEmpty(obj.Password) == false)
+                        {
+                            client.Credentials = new NetworkCredential(obj.Username, obj.Password);
+                        }
+                        client.DeliveryMethod = SmtpDeliveryMethod.Network;
+                        client.EnableSsl = obj.isUseSsl;
+                        // Zero or negative keeps the port SmtpClient picked by default.
+                        if (obj.Port > 0)
+                        {
+                            client.Port = obj.Port;
+                        }
+                        client.Send(message);
+                    }
                 }
-                client.Send(message);
 
                 return new BaseReturnModel(true, string.Empty);
             }

@@ -50,11 +50,13 @@ namespace GarbeRel
         {
             try
             {
-                Process process = new Process();
-                process.StartInfo.FileName = file;
-                process.StartInfo.Arguments = cmd;
+                using (Process process = new Process())
+                {
+                    process.StartInfo.FileName = file;
+                    process.StartInfo.Arguments = cmd;
 
-                process.Start();
+                    process.Start();
+                }
 
                 return new BaseReturnModel(true, string.Empty);
             }
@@ -127,7 +129,7 @@ namespace GarbeRel
             string newStr = orgStr;
             // Takes the first "=value" run of letters, digits, dots and whitespace and prefixes it
             // with linkPath. Replace swaps every occurrence of that value in the string.
-            var re = new System.Text.RegularExpressions.Regex("=[0-9a-zA-Z.\\s^;]+", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            var re = new System.Text.RegularExpressions.Regex("=[0-9a-zA-Z.\\s]+", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             var mach = re.Match(newStr);
             if (mach != null && mach.Success)
             {

@@ -66,15 +66,17 @@ namespace GarbeRel
         /// <returns></returns>
         public static bool DownloadHttpFile(string descFile, string scrFile)
         {
-            var client = new System.Net.WebClient();
-            try
+            using (var client = new System.Net.WebClient())
             {
-                client.DownloadFile(scrFile, descFile);
-                return true;
-            }
-            catch (Exception)
-            {
-                return false;
+                try
+                {
+                    client.DownloadFile(scrFile, descFile);
+                    return true;
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
             }
         }
 

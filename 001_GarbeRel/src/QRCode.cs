@@ -16,8 +16,8 @@ namespace GarbeRel
             try
             {
                 // With no encoder given, byte mode, version 0 and level L are used, and scale is
-                // not applied, so the encoder's own default scale holds. Scale is only set on an
-                // encoder the caller passes in.
+                // applied only above one, so the default keeps the encoder's own default scale.
+                // Scale is always set on an encoder the caller passes in.
                 if (qrCodeEncoder == null)
                 {
                     qrCodeEncoder = new QRCodeEncoder();
@@ -25,6 +25,10 @@ namespace GarbeRel
                     qrCodeEncoder.QRCodeVersion = 0;
 
                     qrCodeEncoder.QRCodeErrorCorrect = QRCodeEncoder.ERROR_CORRECTION.L;
+                    if (scale > 1)
+                    {
+                        qrCodeEncoder.QRCodeScale = scale;
+                    }
                 }
                 else
                 {
@@ -54,12 +58,13 @@ namespace GarbeRel
             try
             {
                 ret.Data.Save(imgFileName);
-                // Not reached when Save throws, so on that path the bitmap is not disposed.
+                // Not reached when Save throws; the catch disposes the bitmap on that path.
                 ret.Data.Dispose();
                 return new BaseReturnModel(true, string.Empty);
             }
             catch (Exception ex)
             {
+                ret.Data.Dispose();
                 return new BaseReturnModel(false, ex.Message);
             }
         }
@@ -69,14 +74,19 @@ namespace GarbeRel
             try
             {
                 QRCodeDecoder qrCodeDecoder = new QRCodeDecoder();
-                var bitMap = ImageHelper.LoadImage(imageFilePath, false);
-                if (bitMap == null)
+                using (var bitMap = ImageHelper.LoadImage(imageFilePath, false))
                 {
-                    return new BaseReturnModel<string>(false, "加载图片失败", string.Empty);
+                    if (bitMap == null)
+                    {
+                        return new BaseReturnModel<string>(false, "加载图片失败", string.Empty);
+                    }
+                    // Decodes from a fresh Bitmap copy rather than the loaded image itself.
+                    using (var copy = new Bitmap(bitMap))
+                    {
+                        var content = qrCodeDecoder.decode(new QRCodeBitmapImage(copy), encoding);
+                        return new BaseReturnModel<string>(true, string.Empty, content);
+                    }
                 }
-                // Decodes from a fresh Bitmap copy rather than the loaded image itself.
-                var content = qrCodeDecoder.decode(new QRCodeBitmapImage(new Bitmap(bitMap)), encoding);
-                return new BaseReturnModel<string>(true, string.Empty, content);
             }
             catch (Exception ex)
             {

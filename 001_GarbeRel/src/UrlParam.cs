@@ -55,9 +55,9 @@ namespace GarbeRel
                     url = "http://127.0.0.1?" + url;
                 }
 
-                var myUrl1 = new Uri(url);
+                Uri myUrl1;
 
-                if (myUrl1.HostNameType == UriHostNameType.Unknown)
+                if (Uri.TryCreate(url, UriKind.Absolute, out myUrl1) == false || myUrl1.HostNameType == UriHostNameType.Unknown)
                 {
                     url = "http://" + url;
                     myUrl1 = new Uri(url);

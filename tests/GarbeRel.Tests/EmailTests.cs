@@ -96,6 +96,7 @@ namespace GarbeRel.Tests
                 Assert.Contains("Subject: Report", dialogue);
                 Assert.Contains("garberel-attach.txt", dialogue);
                 Assert.Contains("aGVsbG8gYXR0YWNobWVudA==", dialogue);
+                File.WriteAllText(attachment, "sent");
             }
             finally
             {

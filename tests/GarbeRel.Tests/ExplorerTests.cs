@@ -95,6 +95,8 @@ namespace GarbeRel.Tests
         {
             Assert.Equal("Data Source=" + Path.Combine(dir, "data.db") + ";Version=3",
                 Explorer.GetAppSettingsLocalConnectString("Data Source=data.db;Version=3", dir));
+            Assert.Equal("Data Source=" + Path.Combine(dir, "data.db") + ";Version=3;Backup=" + Path.Combine(dir, "data.db"),
+                Explorer.GetAppSettingsLocalConnectString("Data Source=data.db;Version=3;Backup=data.db", dir));
         }
 
         [Fact]

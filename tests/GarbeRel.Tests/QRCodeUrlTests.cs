@@ -38,6 +38,7 @@ namespace GarbeRel.Tests
             var imageFile = Path.Combine(dir, "scaled.png");
             image.Data.Save(imageFile, ImageFormat.Png);
             Assert.Equal("scaled", QRCode.ParseImage(imageFile).Data);
+            Assert.Equal(image.Data.Width, QRCode.CreateImage("scaled", 6).Data.Width);
         }
 
         [Fact]
@@ -65,6 +66,7 @@ namespace GarbeRel.Tests
         [InlineData("http://a.com:8080/x/y?k=v&n=1&bad&=0", false, "http://a.com:8080", "/x/y", "/|x/|y", "k=v,n=1")]
         [InlineData("https://a.com/#/page/list?id=3%26", false, "https://a.com", "/page/list", "/|page/|list", "id=3")]
         [InlineData("a.com:81/p?x=1&x=2", false, "http://a.com:81", "/p", "/|p", "x=2")]
+        [InlineData("a.com/x/y?k=v", false, "http://a.com", "/x/y", "/|x/|y", "k=v")]
         [InlineData("https://a.com/p?k=v", true, null, "/", "/", "k=v")]
         [InlineData("k=v&m=", true, null, "/", "/", "k=v,m=")]
         public void UrlParam_Parse(string input, bool isOnlyParam, string url, string absolutePath, string segments, string urlParams)
