@@ -90,8 +90,9 @@ namespace tordeno
 
 
                 var mainWindow = new MainWindow();
-                // The language applied above: the stored one, or the default when it is empty.
-                mainWindow.VM.CurrentLanguage = string.IsNullOrEmpty(GlobalManage.loginInfo.Language) ? GlobalManage.DefaultSystemLanguage : GlobalManage.loginInfo.Language;
+                // The culture applied above (the stored language, or the default when it is empty),
+                // as LanguageChanged sets it after a switch.
+                mainWindow.VM.CurrentLanguage = LocalizableResourceCulture.Culture.Name;
                 mainWindow.Show();
 
                 // Reported only when every step above succeeded; any failure goes to the catch
