@@ -13,7 +13,6 @@ namespace GarbeRel
             {
                 if (File.Exists(filePath))
                 {
-                    var dir = System.IO.Path.GetDirectoryName(filePath);
                     if (isOpenDir)
                     {
                         // "/select," makes Explorer open the folder with the file highlighted.
@@ -130,10 +129,10 @@ namespace GarbeRel
             // Takes the first "=value" run of letters, digits, dots and whitespace and prefixes it
             // with linkPath. Replace swaps every occurrence of that value in the string.
             var re = new System.Text.RegularExpressions.Regex("=[0-9a-zA-Z.\\s]+", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-            var mach = re.Match(newStr);
-            if (mach != null && mach.Success)
+            var match = re.Match(newStr);
+            if (match != null && match.Success)
             {
-                var val = (mach.Value.Trim('=')).Trim();
+                var val = (match.Value.Trim('=')).Trim();
                 var val2 = Path.Combine(linkPath, val);
                 return newStr.Replace(val,
                     val2);

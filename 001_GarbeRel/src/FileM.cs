@@ -17,22 +17,22 @@ namespace GarbeRel
         {
             // Counter for the "(n)" suffix; the first free candidate wins.
             int i = 1;
-            var f1 = new FileInfo(fullFile);
+            var file = new FileInfo(fullFile);
 
-            var d = System.IO.Path.GetDirectoryName(fullFile);
+            var directory = System.IO.Path.GetDirectoryName(fullFile);
             string fileName = System.IO.Path.GetFileNameWithoutExtension(fullFile);
-            var ex = f1.Extension;
+            var extension = file.Extension;
 
-            var str = fullFile;
-            var ret = System.IO.Path.GetFileName(fullFile);
+            var candidate = fullFile;
+            var name = System.IO.Path.GetFileName(fullFile);
             while (true)
             {
                 // A folder with the same name also counts as taken. "a.txt" becomes "a(1).txt",
                 // then "a(2).txt", and so on. Returns only the name, without the folder.
-                if (System.IO.File.Exists(str) || Directory.Exists(str))
+                if (System.IO.File.Exists(candidate) || Directory.Exists(candidate))
                 {
-                    ret = string.Format("{0}({1}){2}", fileName, i, ex);
-                    str = System.IO.Path.Combine(d, ret);
+                    name = string.Format("{0}({1}){2}", fileName, i, extension);
+                    candidate = System.IO.Path.Combine(directory, name);
                     i++;
                 }
                 else
@@ -40,7 +40,7 @@ namespace GarbeRel
                     break;
                 }
             }
-            return ret;
+            return name;
         }
         public static string GetOnlyOneFileName(string path, string file)
         {
@@ -61,16 +61,16 @@ namespace GarbeRel
         /// <summary>
         /// 文件路径
         /// </summary>
-        /// <param name="descFile"></param>
-        /// <param name="scrFile"></param>
+        /// <param name="destFile"></param>
+        /// <param name="srcFile"></param>
         /// <returns></returns>
-        public static bool DownloadHttpFile(string descFile, string scrFile)
+        public static bool DownloadHttpFile(string destFile, string srcFile)
         {
             using (var client = new System.Net.WebClient())
             {
                 try
                 {
-                    client.DownloadFile(scrFile, descFile);
+                    client.DownloadFile(srcFile, destFile);
                     return true;
                 }
                 catch (Exception)
@@ -93,12 +93,12 @@ namespace GarbeRel
                 // Only backslashes are trimmed, so a path ending in '/' keeps it. A drive root has
                 // no parent and gives an empty string.
                 fileFullPath = fileFullPath.TrimEnd('\\');
-                var file2 = System.IO.Directory.GetParent(fileFullPath);
-                if (file2 == null)
+                var parent = System.IO.Directory.GetParent(fileFullPath);
+                if (parent == null)
                 {
                     return string.Empty;
                 }
-                return fileFullPath.Substring(file2.FullName.Length, fileFullPath.Length - file2.FullName.Length).Trim('\\');
+                return fileFullPath.Substring(parent.FullName.Length, fileFullPath.Length - parent.FullName.Length).Trim('\\');
             }
             var file = new FileInfo(fileFullPath);
             var fileName = file.Name.Trim('\\');
@@ -134,24 +134,24 @@ namespace GarbeRel
         /// Under 1024 bytes the result is always "0Bit", not the byte count. Each step divides by
         /// 1024, so 1536 gives "1.50KB" and 1048576 gives "1.00MB".
         /// </summary>
-        public static string FormatFileSizeString(long lenght)
+        public static string FormatFileSizeString(long length)
         {
             string result = "0Bit";
-            double lo = lenght;
-            if (lo >= 1024)
+            double size = length;
+            if (size >= 1024)
             {
-                lo = lo / 1024;
-                result = string.Format("{0}KB", lo.ToString("0.00"));
+                size = size / 1024;
+                result = string.Format("{0}KB", size.ToString("0.00"));
             }
-            if (lo >= 1024)
+            if (size >= 1024)
             {
-                lo = lo / 1024;
-                result = string.Format("{0}MB", lo.ToString("0.00"));
+                size = size / 1024;
+                result = string.Format("{0}MB", size.ToString("0.00"));
             }
-            if (lo >= 1024)
+            if (size >= 1024)
             {
-                lo = lo / 1024;
-                result = string.Format("{0}GB", lo.ToString("0.00"));
+                size = size / 1024;
+                result = string.Format("{0}GB", size.ToString("0.00"));
             }
             return result;
         }
@@ -378,16 +378,16 @@ namespace GarbeRel
                 return null;
             }
 
-            System.IO.FileStream fileReadder = new FileStream(filePath, FileMode.Open, FileAccess.Read);
-            System.IO.BinaryReader bytereader = new BinaryReader(fileReadder);
+            System.IO.FileStream fileReader = new FileStream(filePath, FileMode.Open, FileAccess.Read);
+            System.IO.BinaryReader byteReader = new BinaryReader(fileReader);
             string fileclass = "";
             try
             {
                 // The first two bytes are joined as decimal text with no separator. A file shorter
                 // than two bytes throws to the caller.
-                for (int fileinfo = 0; fileinfo < 2; fileinfo++)
+                for (int i = 0; i < 2; i++)
                 {
-                    fileclass += bytereader.ReadByte().ToString();
+                    fileclass += byteReader.ReadByte().ToString();
                 }
             }
             catch
@@ -396,7 +396,7 @@ namespace GarbeRel
             }
             finally
             {
-                bytereader.Close();
+                byteReader.Close();
             }
             if (fileclass == "255216")  //255216对应jpg,根据实验测得
             { return "jpg"; }

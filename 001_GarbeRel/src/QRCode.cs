@@ -74,14 +74,14 @@ namespace GarbeRel
             try
             {
                 QRCodeDecoder qrCodeDecoder = new QRCodeDecoder();
-                using (var bitMap = ImageHelper.LoadImage(imageFilePath, false))
+                using (var bitmap = ImageHelper.LoadImage(imageFilePath, false))
                 {
-                    if (bitMap == null)
+                    if (bitmap == null)
                     {
                         return new BaseReturnModel<string>(false, "加载图片失败", string.Empty);
                     }
                     // Decodes from a fresh Bitmap copy rather than the loaded image itself.
-                    using (var copy = new Bitmap(bitMap))
+                    using (var copy = new Bitmap(bitmap))
                     {
                         var content = qrCodeDecoder.decode(new QRCodeBitmapImage(copy), encoding);
                         return new BaseReturnModel<string>(true, string.Empty, content);

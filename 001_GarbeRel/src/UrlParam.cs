@@ -55,24 +55,24 @@ namespace GarbeRel
                     url = "http://127.0.0.1?" + url;
                 }
 
-                Uri myUrl1;
+                Uri uri;
 
-                if (Uri.TryCreate(url, UriKind.Absolute, out myUrl1) == false || myUrl1.HostNameType == UriHostNameType.Unknown)
+                if (Uri.TryCreate(url, UriKind.Absolute, out uri) == false || uri.HostNameType == UriHostNameType.Unknown)
                 {
                     url = "http://" + url;
-                    myUrl1 = new Uri(url);
+                    uri = new Uri(url);
                 }
                 if (isOnlyParam == false)
                 {
-                    myUrl.url = myUrl1.Scheme + "://" + myUrl1.Authority;
+                    myUrl.url = uri.Scheme + "://" + uri.Authority;
                 }
-                myUrl.AbsolutePath = myUrl1.AbsolutePath;
+                myUrl.AbsolutePath = uri.AbsolutePath;
                 // Keeps raw segments, trailing '/' included; the trimmed value is worked out but
                 // not used.
-                myUrl.Segments = myUrl1.Segments.Select(e => new { str = e, trimstr = e.Trim('/') }).Where(b => string.IsNullOrEmpty(b.str) == false).Select(b => b.str).ToList();
+                myUrl.Segments = uri.Segments.Select(e => new { str = e, trimstr = e.Trim('/') }).Where(b => string.IsNullOrEmpty(b.str) == false).Select(b => b.str).ToList();
 
 
-                var query = myUrl1.Query.TrimStart('?');
+                var query = uri.Query.TrimStart('?');
                 foreach (var str in query.Split('&'))
                 {
                     var index = str.IndexOf("=");
