@@ -549,16 +549,16 @@ namespace RecordManaged
                 int threadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
 
                 //获取当前年月日  
-                DateTime dtimeNow = System.DateTime.Now;
+                DateTime now = System.DateTime.Now;
                 // One file per local calendar day in the user's Documents folder, for example
                 // 2000-01-31.txt. Each line is appended as local time, the message and the managed
                 // thread ID.
-                string sFileName = String.Format("{0}.txt", dtimeNow.ToString("yyyy-MM-dd"));
-                string filePath = String.Format("{0}:{1}:thread-{2}", dtimeNow.ToLocalTime().ToString(), line, threadId);
+                string sFileName = String.Format("{0}.txt", now.ToString("yyyy-MM-dd"));
+                string logLine = String.Format("{0}:{1}:thread-{2}", now.ToLocalTime().ToString(), line, threadId);
                 String myDocPath = Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "\\";
                 using (var sw = new StreamWriter(myDocPath + sFileName, true))
                 {
-                    sw.WriteLine(filePath);
+                    sw.WriteLine(logLine);
                 }
             }
             catch (System.Exception ex)
@@ -573,13 +573,13 @@ namespace RecordManaged
         {
             // Any native value other than 1 is reported as stopped. error states cannot be
             // returned from here.
-            StatusType sta = StatusType.stoped;
-            int nav = NavtiveRecordStatus();
-            if (nav == 1)
+            StatusType status = StatusType.stoped;
+            int nativeStatus = NavtiveRecordStatus();
+            if (nativeStatus == 1)
             {
-                sta = StatusType.recording;
+                status = StatusType.recording;
             }
-            return sta;
+            return status;
 
         }
         /// <summary>
@@ -689,16 +689,16 @@ namespace RecordManaged
             // Width and height are rounded up to a multiple of 8 because each row of a
             // 1-bit-per-pixel bitmap packs 8 pixels per byte. For example, a text width of 203
             // becomes 208, which gives a stride of 26 bytes.
-            int yWidth = (int)width % 8;
-            if (yWidth > 0)
+            int remainder = width % 8;
+            if (remainder > 0)
             {
-                width = (int)width / 8 * 8 + 8;
+                width = width / 8 * 8 + 8;
             }
             int height = (int)size.Height;
-            yWidth = (int)height % 8;
-            if (yWidth > 0)
+            remainder = height % 8;
+            if (remainder > 0)
             {
-                height = (int)height / 8 * 8 + 8;
+                height = height / 8 * 8 + 8;
             }
             // Each row holds width / 8 bytes because Indexed1 uses one bit per pixel. This only
             // divides evenly because of the rounding above.
@@ -869,18 +869,18 @@ namespace RecordManaged
             var shell = new Shell32.Shell();
             // videoPath must contain a backslash. Without one, LastIndexOf returns -1 and
             // Substring throws.
-            var psi_folder = videoPath.Substring(0, videoPath.LastIndexOf("\\"));
-            var shell_folder = shell.NameSpace(psi_folder);
-            var shell_file = shell_folder.ParseName(Path.GetFileName(videoPath));
+            var folderPath = videoPath.Substring(0, videoPath.LastIndexOf("\\"));
+            var folder = shell.NameSpace(folderPath);
+            var file = folder.ParseName(Path.GetFileName(videoPath));
             // The details column index depends on the OS major version. Callers get back the
             // shell's formatted text, or an empty string if that column is blank.
             if (Environment.OSVersion.Version.Major >= 6)
             {
-                duration = (shell_folder.GetDetailsOf(shell_file, 27));
+                duration = (folder.GetDetailsOf(file, 27));
             }
             else
             {
-                duration = (shell_folder.GetDetailsOf(shell_file, 21));
+                duration = (folder.GetDetailsOf(file, 21));
             }
             return duration;
 
@@ -1007,20 +1007,20 @@ namespace RecordManaged
             isRecord = true;
         }
 
-        private void RC()
+        private void RegisterCaptureDlls()
         {
             // Both DLLs are looked up in the application base folder and registered only if
             // present. The returned registration flag is not used.
-            String cWd = AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "screen-capture-recorder-x64.dll";
-            if (File.Exists(cWd))
+            String dllPath = AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "screen-capture-recorder-x64.dll";
+            if (File.Exists(dllPath))
             {
-                Boolean regitered = Cmd.Instance.IsRegistered("4EA6930A-2C8A-4AE6-A561-56E4B5044439");
-                Cmd.Instance.Regsvr32(cWd);
+                Boolean registered = Cmd.Instance.IsRegistered("4EA6930A-2C8A-4AE6-A561-56E4B5044439");
+                Cmd.Instance.Regsvr32(dllPath);
             }
-            cWd = AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "audio_sniffer-x64.dll";
-            if (File.Exists(cWd))
+            dllPath = AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "audio_sniffer-x64.dll";
+            if (File.Exists(dllPath))
             {
-                Cmd.Instance.Regsvr32(cWd);
+                Cmd.Instance.Regsvr32(dllPath);
             }
         }
 
