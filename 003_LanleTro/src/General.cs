@@ -27,8 +27,7 @@ namespace LanleTro
             try
             {
                 string data = JsonConvert.SerializeObject(obj);
-                T returnData = JsonConvert.DeserializeObject<T>(data);
-                return returnData;
+                return JsonConvert.DeserializeObject<T>(data);
             }
             catch (Exception)
             {

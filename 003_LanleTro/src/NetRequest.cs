@@ -20,25 +20,25 @@ namespace LanleTro
                 // path and query stay intact.
                 string baseUrl = uri.Scheme + "://" + uri.Authority;
                 RestClient client = new RestClient(baseUrl);
-                var requestClient = new RestRequest(uri, method);
+                var request = new RestRequest(uri, method);
                 IRestResponse response;
 
                 if (Headers != null)
                 {
                     foreach (var item in Headers)
                     {
-                        requestClient.AddHeader(item.Key, item.Value);
+                        request.AddHeader(item.Key, item.Value);
                     }
                 }
 
-                requestClient.RequestFormat = DataFormat.Json;
+                request.RequestFormat = DataFormat.Json;
                 if (param != null)
                 {
-                    requestClient.AddBody(param);
+                    request.AddBody(param);
                 }
 
 
-                response = client.Execute(requestClient);
+                response = client.Execute(request);
                 var returnData = default(T);
                 // Only 200 is read; any other status, including other 2xx codes, returns
                 // default(T) with no error.
