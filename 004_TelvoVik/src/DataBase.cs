@@ -174,9 +174,9 @@ namespace TelvoVik
 
                 // The field and table names are concatenated into the text as given, so they must
                 // be valid identifiers for the target database.
-                var sqlWhere = "select max(" + maxField + ") from " + tableName;
+                var sql = "select max(" + maxField + ") from " + tableName;
 
-                var ret = db.ExecuteScalar<int>(sqlWhere);
+                var ret = db.ExecuteScalar<int>(sql);
 
                 // With addOne the result is the next value after the current maximum. For example,
                 // a max of 41 returns 42.
@@ -204,8 +204,8 @@ namespace TelvoVik
             try
             {
                 db = db != null ? db : new Database(connectionString, providerName);//重用传入的db
-                var sqlWhere = "select max(" + maxField + ") from " + tableName;
-                var ret = db.ExecuteScalar<int>(sqlWhere);
+                var sql = "select max(" + maxField + ") from " + tableName;
+                var ret = db.ExecuteScalar<int>(sql);
                 return new BaseReturnModel<int>(true, string.Empty, ret + (addOne ? 1 : 0));
             }
             catch (Exception e)
@@ -275,8 +275,8 @@ namespace TelvoVik
                 db = db != null ? db : new Database(connectionStringName);//重用传入的db
                 // "1 = 1" gives the WHERE clause a base, so an empty strWhere still produces valid
                 // SQL and counts every row.
-                var sqlWhere = "select count(*) from " + tableName + " where " + AppendSQL("1 = 1", strWhere);
-                var ret = db.ExecuteScalar<int>(sqlWhere);
+                var sql = "select count(*) from " + tableName + " where " + AppendSQL("1 = 1", strWhere);
+                var ret = db.ExecuteScalar<int>(sql);
                 // This is the page count by ceiling division, not the row count. For example, 25
                 // rows with 10 per page gives 25/10 = 2, plus 1 for the remainder, so 3. With the
                 // default of 1 it equals the row count, and a page size of 0 or less returns 0.
@@ -305,8 +305,8 @@ namespace TelvoVik
             try
             {
                 db = db != null ? db : new Database(connectionString, providerName);//重用传入的db
-                var sqlWhere = "select count(*) from " + tableName + " where " + AppendSQL("1 = 1", strWhere);
-                var ret = db.ExecuteScalar<int>(sqlWhere);
+                var sql = "select count(*) from " + tableName + " where " + AppendSQL("1 = 1", strWhere);
+                var ret = db.ExecuteScalar<int>(sql);
                 // The same ceiling division as the other overload. For example, 20 rows at 10 per
                 // page gives exactly 2, because the remainder is 0.
                 var total = onePageCount <= 0 ? 0 : ret / onePageCount + (ret % onePageCount > 0 ? 1 : 0);
@@ -737,8 +737,6 @@ namespace TelvoVik
             {
                 // Builds the insert by hand because the single-key PetaPoco Insert cannot take a
                 // composite key.
-                var ts = model.GetType();
-
                 //获得model的普查数据
                 var pd = PocoData.ForObject(model, PrimaryKey, db.DefaultMapper);
 
@@ -1146,8 +1144,7 @@ namespace TelvoVik
                 db = db != null ? db : new Database(connectionStringName); //重用传入的db
                 // Each row is mapped to a List<string>. Any exception is swallowed and an empty
                 // list returned, so an error looks the same as no rows.
-                var ret = db.Fetch<List<string>>(sql);
-                return ret;
+                return db.Fetch<List<string>>(sql);
             }
             catch (Exception)
             {
@@ -1169,8 +1166,7 @@ namespace TelvoVik
             {
                 db = db != null ? db : new Database(connectionString, providerName);//重用传入的db
 
-                var ret = db.Fetch<List<string>>(sql);
-                return ret;
+                return db.Fetch<List<string>>(sql);
             }
             catch (Exception)
             {
@@ -1342,11 +1338,11 @@ namespace TelvoVik
                 db.IsolationLevel = level;
                 db.BeginTransaction();
 
-                var r = action.Invoke(db);
+                var result = action.Invoke(db);
 
                 // The action's own Succeed flag decides commit or rollback. A failed result is
                 // rolled back and then returned unchanged, keeping its message.
-                if (r.Succeed)
+                if (result.Succeed)
                 {
                     db.CompleteTransaction();
                 }
@@ -1354,7 +1350,7 @@ namespace TelvoVik
                 {
                     db.AbortTransaction();
                 }
-                return r;
+                return result;
             }
             catch (Exception ex)
             {
@@ -1387,11 +1383,11 @@ namespace TelvoVik
                 db.IsolationLevel = level;
                 db.BeginTransaction();
 
-                var r = action.Invoke(db);
+                var result = action.Invoke(db);
 
                 // Commits only when the action reports success. Otherwise it rolls back and
                 // returns the action's result as is.
-                if (r.Succeed)
+                if (result.Succeed)
                 {
                     db.CompleteTransaction();
                 }
@@ -1399,7 +1395,7 @@ namespace TelvoVik
                 {
                     db.AbortTransaction();
                 }
-                return r;
+                return result;
             }
             catch (Exception ex)
             {
@@ -1433,9 +1429,9 @@ namespace TelvoVik
                 db.IsolationLevel = level;
                 db.BeginTransaction();
 
-                var r = action.Invoke(db);
+                var result = action.Invoke(db);
 
-                if (r.Succeed)
+                if (result.Succeed)
                 {
                     db.CompleteTransaction();
                 }
@@ -1443,7 +1439,7 @@ namespace TelvoVik
                 {
                     db.AbortTransaction();
                 }
-                return r;
+                return result;
             }
             catch (Exception ex)
             {
@@ -1477,9 +1473,9 @@ namespace TelvoVik
                 db.IsolationLevel = level;
                 db.BeginTransaction();
 
-                var r = action.Invoke(db);
+                var result = action.Invoke(db);
 
-                if (r.Succeed)
+                if (result.Succeed)
                 {
                     db.CompleteTransaction();
                 }
@@ -1487,7 +1483,7 @@ namespace TelvoVik
                 {
                     db.AbortTransaction();
                 }
-                return r;
+                return result;
             }
             catch (Exception ex)
             {

@@ -36,7 +36,7 @@ namespace TelvoVik
 
             // Matches by string form, so 1 and "1" compare equal; the indexer throws when a record
             // lacks key k, and SingleOrDefault throws when more than one record matches.
-            var row = dic.Where(e2 => e2[k].ToString() == v.ToString()).SingleOrDefault();
+            var row = dic.Where(record => record[k].ToString() == v.ToString()).SingleOrDefault();
 
             if (row != null) { return GetValue(row, k1); }
 
