@@ -27,20 +27,20 @@ namespace report
 			{
 				// An argument whose value contains a colon splits into more than two parts and is
 				// ignored.
-				string[] ps = param.Split(':');
-                if (ps.Length == 2)
+				string[] parts = param.Split(':');
+                if (parts.Length == 2)
                 {
-					if (ps[0] == "-type")
+					if (parts[0] == "-type")
 					{
-						type = ps[1];
+						type = parts[1];
 					}
-                    else if (ps[0] == "-atype")
+                    else if (parts[0] == "-atype")
                     {
-                        atype = ps[1];
+                        atype = parts[1];
                     }
-                    else if (ps[0] == "-channel")
+                    else if (parts[0] == "-channel")
                     {
-                        channel = ps[1];
+                        channel = parts[1];
                     }
 				}
 			}
@@ -93,20 +93,20 @@ namespace report
 		{
             try
             {
-                string _macAddress = string.Empty;
-                ManagementClass _mcMnanagement = new ManagementClass("Win32_NetworkAdapterConfiguration");
-                ManagementObjectCollection _moCollection = _mcMnanagement.GetInstances();
-                foreach (ManagementObject _mo in _moCollection)
+                string macAddress = string.Empty;
+                ManagementClass management = new ManagementClass("Win32_NetworkAdapterConfiguration");
+                ManagementObjectCollection adapters = management.GetInstances();
+                foreach (ManagementObject adapter in adapters)
                 {
                     // The loop keeps overwriting, so the last IP-enabled adapter's address is
                     // sent. With no such adapter the result is an empty string; "unknown" is
                     // returned only when WMI itself throws.
-                    if ((bool)_mo["IPEnabled"] == true)
+                    if ((bool)adapter["IPEnabled"] == true)
                     {
-                        _macAddress = _mo["MacAddress"].ToString();
+                        macAddress = adapter["MacAddress"].ToString();
                     }
                 }
-                return _macAddress;
+                return macAddress;
             }
             catch
             {
@@ -122,8 +122,8 @@ namespace report
 			{
 				HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
 				request.Method = "post";
-				byte[] by = Encoding.UTF8.GetBytes(data);
-				request.ContentLength = by.Length;
+				byte[] bytes = Encoding.UTF8.GetBytes(data);
+				request.ContentLength = bytes.Length;
 				request.ContentType = "application/json; charset=utf-8";
 				// Timeout is in milliseconds, so a server slower than 0.3 s makes the post throw,
 				// and the catch below discards it.
@@ -131,14 +131,14 @@ namespace report
 
 				using (Stream stream = request.GetRequestStream())
 				{
-					stream.Write(by, 0, by.Length);
+					stream.Write(bytes, 0, bytes.Length);
 				}
 
-				using (WebResponse wr = request.GetResponse())
+				using (WebResponse response = request.GetResponse())
 				{
-					using (StreamReader sr = new StreamReader(wr.GetResponseStream()))
+					using (StreamReader reader = new StreamReader(response.GetResponseStream()))
 					{
-						string value = sr.ReadToEnd();
+						reader.ReadToEnd();
 					}
 				}
 			}
