@@ -1,4 +1,4 @@
-// Stand-in for the product's backend, part 2: the endpoints 006_tordeno calls on
+// Stand-in for the product's backend: the endpoints 006_tordeno calls on
 // admin.screencast.example (package, accounts, version, push platforms, logs, renew reminders,
 // orders). Accounts, codes and orders live in memory while the server runs. Mails it would send
 // are printed instead. As a billing stand-in it creates orders unpaid and never publishes the
