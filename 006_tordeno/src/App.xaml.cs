@@ -14,7 +14,7 @@ namespace tordeno
     /// </summary>
     public partial class App
     {
-        const int SW_SHOWNOMAL = 1;
+        const int SW_SHOWNORMAL = 1;
         public EventWaitHandle ProgramStarted
         {
             get;
@@ -43,12 +43,12 @@ namespace tordeno
                     try
                     {
                         // The result includes this process too, which has no window yet.
-                        var runing = Process.GetProcessesByName(current.ProcessName);// 获取进程名为当前程序进程名的进程.
-                        if (runing.Any())
+                        var running = Process.GetProcessesByName(current.ProcessName);// 获取进程名为当前程序进程名的进程.
+                        if (running.Any())
                         {
-                            foreach (Process process in runing)
+                            foreach (Process process in running)
                             {
-                                ShowWindowAsync(process.MainWindowHandle, SW_SHOWNOMAL);
+                                ShowWindowAsync(process.MainWindowHandle, SW_SHOWNORMAL);
                                 SetForegroundWindow(process.MainWindowHandle);
                                 SwitchToThisWindow(process.MainWindowHandle, true);
                             }
