@@ -496,7 +496,7 @@ namespace tordeno.View
             ListBox listBox = sender as ListBox;
             if (listBox != null)
             {
-                VM.Paly(listBox.SelectedItem);
+                VM.Play(listBox.SelectedItem);
             }
         }
         /// <summary>
@@ -529,7 +529,7 @@ namespace tordeno.View
 
         private void menu_play_Click(object sender, RoutedEventArgs e)
         {
-            VM.Paly(FileListBox.SelectedItem);
+            VM.Play(FileListBox.SelectedItem);
         }
 
         private void menu_delete_Click(object sender, RoutedEventArgs e)

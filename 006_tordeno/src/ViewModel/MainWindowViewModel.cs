@@ -685,7 +685,7 @@ namespace tordeno.ViewModel
         /// 播放
         /// </summary>
         /// <param name="parameter"></param>
-        public void Paly(object parameter)
+        public void Play(object parameter)
         {
             VideoInfo info = parameter as VideoInfo;
             if (info != null)
@@ -1245,7 +1245,7 @@ namespace tordeno.ViewModel
         /// </summary>
         private void InitializeCommand()
         {
-            PlayCommand = new DelegateCommand(new Action<object>(Paly));
+            PlayCommand = new DelegateCommand(new Action<object>(Play));
             DeleteCommand = new DelegateCommand(new Action<object>(Delete));
             UserCenterCommand = new DelegateCommand(new Action<object>(UserCenter));
             PasswordEditCommand = new DelegateCommand(new Action<object>(PasswordEdit));
