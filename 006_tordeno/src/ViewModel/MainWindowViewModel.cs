@@ -704,10 +704,10 @@ namespace tordeno.ViewModel
                         if (confirmResult)
                         {
                             // 删除数据库
-                            BaseReturnModel<video_files> videoModel = DataBase.GetData<video_files>("select * from video_files where filename = '" + (info.Name ?? "").Replace("'", "''") + "'", GlobalManage.dbConnectString, GlobalManage.providerName, (PetaPoco.Database)null);
+                            BaseReturnModel<video_files> videoModel = DataBase.GetData<video_files>("select * from video_files where filename = '" + (info.Name ?? "").Replace("'", "''") + "'", GlobalManage.dbConnectString, GlobalManage.providerName);
                             if(videoModel.Succeed && videoModel.Data!=null)
                             {
-                                DataBase.ExecuteSql(string.Format("delete from video_files where id = '{0}'", videoModel.Data.id), GlobalManage.dbConnectString, GlobalManage.providerName, (PetaPoco.Database)null);
+                                DataBase.ExecuteSql(string.Format("delete from video_files where id = '{0}'", videoModel.Data.id), GlobalManage.dbConnectString, GlobalManage.providerName);
                             }
                             VideoInfos.Remove(info);
                         }
@@ -735,10 +735,10 @@ namespace tordeno.ViewModel
                 if (info != null)
                 {
                     // 删除数据库
-                    BaseReturnModel<video_files> videoModel = DataBase.GetData<video_files>("select * from video_files where filename = '" + (info.Name ?? "").Replace("'", "''") + "'", GlobalManage.dbConnectString, GlobalManage.providerName, (PetaPoco.Database)null);
+                    BaseReturnModel<video_files> videoModel = DataBase.GetData<video_files>("select * from video_files where filename = '" + (info.Name ?? "").Replace("'", "''") + "'", GlobalManage.dbConnectString, GlobalManage.providerName);
                     if (videoModel.Succeed && videoModel.Data != null)
                     {
-                        DataBase.ExecuteSql(string.Format("delete from video_files where id = '{0}'", videoModel.Data.id), GlobalManage.dbConnectString, GlobalManage.providerName, (PetaPoco.Database)null);
+                        DataBase.ExecuteSql(string.Format("delete from video_files where id = '{0}'", videoModel.Data.id), GlobalManage.dbConnectString, GlobalManage.providerName);
                     }
 
                     if (result)
@@ -768,7 +768,7 @@ namespace tordeno.ViewModel
                 var selectItems = VideoInfos.Where(t => t.IsChecked).ToList();
                 // 删除数据库
                 string[] sqlArray = selectItems.Select(e => (FileM.GetFileName(e.FullName, true) ?? "").Replace("'", "''")).ToArray();
-                DataBase.ExecuteSql("delete from video_files where filename in (" + GarbeRel.String.JoinEx(sqlArray, ",", "'", "'") + ")", GlobalManage.dbConnectString, GlobalManage.providerName, (PetaPoco.Database)null);
+                DataBase.ExecuteSql("delete from video_files where filename in (" + GarbeRel.String.JoinEx(sqlArray, ",", "'", "'") + ")", GlobalManage.dbConnectString, GlobalManage.providerName);
 
                 foreach (var item in selectItems)
                 {
@@ -1278,7 +1278,7 @@ namespace tordeno.ViewModel
             }
 
             // 读取数据库所有录制视频信息
-            BaseReturnModel<video_files[]> dbFiles = DataBase.GetDatas<video_files>("select * from video_files", GlobalManage.dbConnectString, GlobalManage.providerName, (PetaPoco.Database)null);
+            BaseReturnModel<video_files[]> dbFiles = DataBase.GetDatas<video_files>("select * from video_files", GlobalManage.dbConnectString, GlobalManage.providerName);
             if (dbFiles.Succeed && dbFiles.Data != null)
             {
                 foreach (var dbFile in dbFiles.Data)
