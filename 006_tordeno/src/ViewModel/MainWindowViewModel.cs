@@ -1245,11 +1245,11 @@ namespace tordeno.ViewModel
         /// </summary>
         private void InitializeCommand()
         {
-            PlayCommand = new DelegateCommand(new Action<object>(Play));
-            DeleteCommand = new DelegateCommand(new Action<object>(Delete));
-            UserCenterCommand = new DelegateCommand(new Action<object>(UserCenter));
-            PasswordEditCommand = new DelegateCommand(new Action<object>(PasswordEdit));
-            ExitAccountCommand = new DelegateCommand(new Action<object>(ExitAccount));
+            PlayCommand = new DelegateCommand(Play);
+            DeleteCommand = new DelegateCommand(Delete);
+            UserCenterCommand = new DelegateCommand(UserCenter);
+            PasswordEditCommand = new DelegateCommand(PasswordEdit);
+            ExitAccountCommand = new DelegateCommand(ExitAccount);
         }
 
         /// <summary>
