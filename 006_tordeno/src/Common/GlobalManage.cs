@@ -107,10 +107,10 @@ namespace tordeno.Common
         {
             get
             {
-                var isShowBallQindow = config.GetValue(GlobalManage.configs, "show_floating_ball");
-                if (isShowBallQindow != null && isShowBallQindow.Succeed)
+                var isShowBallWindow = config.GetValue(GlobalManage.configs, "show_floating_ball");
+                if (isShowBallWindow != null && isShowBallWindow.Succeed)
                 {
-                    return isShowBallQindow.Data.ToBool(false);
+                    return isShowBallWindow.Data.ToBool(false);
                 }
                 return false;
             }
@@ -432,11 +432,11 @@ namespace tordeno.Common
                 imagePath = File.Exists(imageSelected.Data.path) ? imageSelected.Data.path : string.Empty;
             }
             // 获取视频水印
-            var videoWatermak = "";
+            var videoWatermark = "";
             var videoTextWatermark = DataBase.GetData<watermark_text>("select * from watermark_text where selected = 1", dbConnectString, providerName);
             if (videoTextWatermark.Succeed && videoTextWatermark.Data != null)
             {
-                videoWatermak = videoTextWatermark.Data.text;
+                videoWatermark = videoTextWatermark.Data.text;
             }
 
             RecordManger.VideoLevel levelType = RecordManger.VideoLevel.Low;
@@ -501,22 +501,22 @@ namespace tordeno.Common
                 {
                     if (recordingScreenType == erecording_screen_type.录像)
                     {
-                        recordManger.RecordScreen(videoPath, levelType, videoWatermak, imagePath, 0, 0, 0, 0);
+                        recordManger.RecordScreen(videoPath, levelType, videoWatermark, imagePath, 0, 0, 0, 0);
                     }
                     else if (recordingScreenType == erecording_screen_type.推流)
                     {
-                        recordManger.PushScreen(pushUrl, false, string.Empty, videoWatermak, imagePath, 0, 0, 0, 0);
+                        recordManger.PushScreen(pushUrl, false, string.Empty, videoWatermark, imagePath, 0, 0, 0, 0);
                     }
                 }
                 else if (GlobalManage.currentRecordType == erecord_type.自定义区域)
                 {
                     if (recordingScreenType == erecording_screen_type.录像)
                     {
-                        recordManger.RecordScreen(videoPath, levelType, videoWatermak, imagePath, regionRect.X.ToInt(), regionRect.Y.ToInt(), regionRect.Width.ToInt(), regionRect.Height.ToInt());
+                        recordManger.RecordScreen(videoPath, levelType, videoWatermark, imagePath, regionRect.X.ToInt(), regionRect.Y.ToInt(), regionRect.Width.ToInt(), regionRect.Height.ToInt());
                     }
                     else if (recordingScreenType == erecording_screen_type.推流)
                     {
-                        recordManger.PushScreen(pushUrl, false, string.Empty, videoWatermak, imagePath, regionRect.X.ToInt(), regionRect.Y.ToInt(), regionRect.Width.ToInt(), regionRect.Height.ToInt());
+                        recordManger.PushScreen(pushUrl, false, string.Empty, videoWatermark, imagePath, regionRect.X.ToInt(), regionRect.Y.ToInt(), regionRect.Width.ToInt(), regionRect.Height.ToInt());
                     }
                 }
                 else if (GlobalManage.currentRecordType == erecord_type.摄像头)
@@ -527,11 +527,11 @@ namespace tordeno.Common
                     }
                     if (recordingScreenType == erecording_screen_type.录像)
                     {
-                        recordManger.RecordCamera(videoPath, levelType, cameraList[0], videoWatermak, imagePath, 0, 0);
+                        recordManger.RecordCamera(videoPath, levelType, cameraList[0], videoWatermark, imagePath, 0, 0);
                     }
                     else if (recordingScreenType == erecording_screen_type.推流)
                     {
-                        recordManger.PushCamera(pushUrl, false, cameraList[0], string.Empty, videoWatermak, imagePath, 0, 0, 0, 0);
+                        recordManger.PushCamera(pushUrl, false, cameraList[0], string.Empty, videoWatermark, imagePath, 0, 0, 0, 0);
                     }
                 }
             }
@@ -575,11 +575,11 @@ namespace tordeno.Common
                     {
                         if (recordingScreenType == erecording_screen_type.录像)
                         {
-                            recordManger.RecordScreenAndMicSystemAudio(videoPath, levelType, microphone, videoWatermak, imagePath, 0, 0, 0, 0);
+                            recordManger.RecordScreenAndMicSystemAudio(videoPath, levelType, microphone, videoWatermark, imagePath, 0, 0, 0, 0);
                         }
                         else if (recordingScreenType == erecording_screen_type.推流)
                         {
-                            recordManger.PushScreen(pushUrl, true, microphone, videoWatermak, imagePath, 0, 0, 0, 0);
+                            recordManger.PushScreen(pushUrl, true, microphone, videoWatermark, imagePath, 0, 0, 0, 0);
                         }
                     }
                     else
@@ -595,11 +595,11 @@ namespace tordeno.Common
                             {
                                 useAudio = microphone;
                             }
-                            recordManger.RecordScreenAudio(videoPath, levelType, useAudio, videoWatermak, imagePath, 0, 0, 0, 0);
+                            recordManger.RecordScreenAudio(videoPath, levelType, useAudio, videoWatermark, imagePath, 0, 0, 0, 0);
                         }
                         else if (recordingScreenType == erecording_screen_type.推流)
                         {
-                            recordManger.PushScreen(pushUrl, currentAudioInput == eaudio_input.仅系统声音, microphone, videoWatermak, imagePath, 0, 0, 0, 0);
+                            recordManger.PushScreen(pushUrl, currentAudioInput == eaudio_input.仅系统声音, microphone, videoWatermark, imagePath, 0, 0, 0, 0);
                         }
                     }
                 }
@@ -609,11 +609,11 @@ namespace tordeno.Common
                     {
                         if (recordingScreenType == erecording_screen_type.录像)
                         {
-                            recordManger.RecordScreenAndMicSystemAudio(videoPath, levelType, microphone, videoWatermak, imagePath, regionRect.X.ToInt(), regionRect.Y.ToInt(), regionRect.Width.ToInt(), regionRect.Height.ToInt());
+                            recordManger.RecordScreenAndMicSystemAudio(videoPath, levelType, microphone, videoWatermark, imagePath, regionRect.X.ToInt(), regionRect.Y.ToInt(), regionRect.Width.ToInt(), regionRect.Height.ToInt());
                         }
                         else if (recordingScreenType == erecording_screen_type.推流)
                         {
-                            recordManger.PushScreen(pushUrl, true, microphone, videoWatermak, imagePath, regionRect.X.ToInt(), regionRect.Y.ToInt(), regionRect.Width.ToInt(), regionRect.Height.ToInt());
+                            recordManger.PushScreen(pushUrl, true, microphone, videoWatermark, imagePath, regionRect.X.ToInt(), regionRect.Y.ToInt(), regionRect.Width.ToInt(), regionRect.Height.ToInt());
                         }
                     }
                     else
@@ -629,12 +629,12 @@ namespace tordeno.Common
                             {
                                 useAudio = microphone;
                             }
-                            recordManger.RecordScreenAudio(videoPath, levelType, useAudio, videoWatermak, imagePath
+                            recordManger.RecordScreenAudio(videoPath, levelType, useAudio, videoWatermark, imagePath
                                 , regionRect.X.ToInt(), regionRect.Y.ToInt(), regionRect.Width.ToInt(), regionRect.Height.ToInt());
                         }
                         else if (recordingScreenType == erecording_screen_type.推流)
                         {
-                            recordManger.PushScreen(pushUrl, currentAudioInput == eaudio_input.仅系统声音, microphone, videoWatermak, imagePath, regionRect.X.ToInt(), regionRect.Y.ToInt(), regionRect.Width.ToInt(), regionRect.Height.ToInt());
+                            recordManger.PushScreen(pushUrl, currentAudioInput == eaudio_input.仅系统声音, microphone, videoWatermark, imagePath, regionRect.X.ToInt(), regionRect.Y.ToInt(), regionRect.Width.ToInt(), regionRect.Height.ToInt());
                         }
                     }
                 }
@@ -648,11 +648,11 @@ namespace tordeno.Common
                     {
                         if (recordingScreenType == erecording_screen_type.录像)
                         {
-                            recordManger.RecordCameraAndMicSystemAudio(videoPath, levelType, cameraList[0], microphone, videoWatermak, imagePath, 0, 0);
+                            recordManger.RecordCameraAndMicSystemAudio(videoPath, levelType, cameraList[0], microphone, videoWatermark, imagePath, 0, 0);
                         }
                         else if (recordingScreenType == erecording_screen_type.推流)
                         {
-                            recordManger.PushCamera(pushUrl, true, cameraList[0], microphone, videoWatermak, imagePath, 0, 0, 0, 0);
+                            recordManger.PushCamera(pushUrl, true, cameraList[0], microphone, videoWatermark, imagePath, 0, 0, 0, 0);
                         }
                     }
                     else
@@ -668,11 +668,11 @@ namespace tordeno.Common
                             {
                                 useAudio = microphone;
                             }
-                            recordManger.RecordCameraAndAudio(videoPath, levelType, cameraList[0], useAudio, videoWatermak, imagePath, 0, 0);
+                            recordManger.RecordCameraAndAudio(videoPath, levelType, cameraList[0], useAudio, videoWatermark, imagePath, 0, 0);
                         }
                         else if (recordingScreenType == erecording_screen_type.推流)
                         {
-                            recordManger.PushCamera(pushUrl, currentAudioInput == eaudio_input.仅系统声音, cameraList[0], currentAudioInput == eaudio_input.仅麦克风 ? microphone : string.Empty, videoWatermak, imagePath, 0, 0, 0, 0);
+                            recordManger.PushCamera(pushUrl, currentAudioInput == eaudio_input.仅系统声音, cameraList[0], currentAudioInput == eaudio_input.仅麦克风 ? microphone : string.Empty, videoWatermark, imagePath, 0, 0, 0, 0);
                         }
                     }
                 }
@@ -884,10 +884,10 @@ namespace tordeno.Common
                     Directory.CreateDirectory(savePath);
                 }
 
-                int lastSplashIndex = result.Data.url.LastIndexOf(".");
-                if (lastSplashIndex >= 0)
+                int lastDotIndex = result.Data.url.LastIndexOf(".");
+                if (lastDotIndex >= 0)
                 {
-                    string suffix = result.Data.url.Substring(lastSplashIndex);
+                    string suffix = result.Data.url.Substring(lastDotIndex);
                     savePath = Path.Combine(savePath, "norneno" + result.Data.version + suffix);
                     if (!string.IsNullOrEmpty(config.GetValue(configs, "newVersionFile").Data))
                     {
