@@ -834,7 +834,7 @@ namespace tordeno.Common
 
         }
 
-        public static void UpdateNewVersiong()
+        public static void UpdateNewVersion()
         {
             var loginBack = new BackgroundWorker();
             loginBack.DoWork += DownloadNewVersion_DoWork;

@@ -400,7 +400,7 @@ namespace tordeno.UserControls
         /// </summary>
         private void btnUpdate_Click(object sender, RoutedEventArgs e)
         {
-            GlobalManage.UpdateNewVersiong();
+            GlobalManage.UpdateNewVersion();
         }
         #endregion
 

@@ -466,7 +466,7 @@ namespace tordeno.View
 
         private void InitializeAutoTask()
         {
-            GlobalManage.UpdateNewVersiong();  //检查版本更新
+            GlobalManage.UpdateNewVersion();  //检查版本更新
 
             GlobalManage.UpdateBackgroundData();
         }
