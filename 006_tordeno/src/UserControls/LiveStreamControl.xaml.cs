@@ -177,7 +177,7 @@ namespace tordeno.UserControls
             {
                 if (this.CurrentLivePlatform.IsLocal)
                 {
-                    PlayAddress = LocalStreamControl.GetRempAddress();
+                    PlayAddress = LocalStreamControl.GetRtmpAddress();
                     PlayKey = "";
                 }
                 else
@@ -202,7 +202,7 @@ namespace tordeno.UserControls
                 }
                 else
                 {
-                    PlayAddress = LocalStreamControl.GetRempAddress();
+                    PlayAddress = LocalStreamControl.GetRtmpAddress();
                     PlayKey = "";
                 }
                 

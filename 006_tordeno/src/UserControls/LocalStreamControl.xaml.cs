@@ -38,7 +38,7 @@ namespace tordeno.UserControls
             CurrentLivePlatform = LivePlatforms.FirstOrDefault();
             if (CurrentLivePlatform != null)
             {
-                if (CurrentLivePlatform.IsLocal) { PlayAddress = LocalStreamControl.GetRempAddress(); PlayKey = ""; }
+                if (CurrentLivePlatform.IsLocal) { PlayAddress = LocalStreamControl.GetRtmpAddress(); PlayKey = ""; }
                 else { PlayAddress = CurrentLivePlatform.Url; PlayKey = CurrentLivePlatform.Password; }
             }
             CodeSource = "/Resources/Images/qq.png";
@@ -315,16 +315,16 @@ namespace tordeno.UserControls
         }
         #endregion
         #region 方法
-        public static string GetRempAddress()
+        public static string GetRtmpAddress()
         {
-            var remp = "";
+            var rtmp = "";
             var iPHost = System.Net.Dns.GetHostEntry(System.Net.Dns.GetHostName());
             if (iPHost.AddressList.Length != 0)
             {
                 var ip = iPHost.AddressList[iPHost.AddressList.Length - 1];
-                remp = "rtmp://" + ip.ToString() + ":1935/hls/liveview";
+                rtmp = "rtmp://" + ip.ToString() + ":1935/hls/liveview";
             }
-            return remp;
+            return rtmp;
         }
         #endregion
         protected override void CloseView()
@@ -348,7 +348,7 @@ namespace tordeno.UserControls
             {
                 IsLivePlatform = !CurrentLivePlatform.IsLocal;
                 if (IsLivePlatform) { PlayAddress = CurrentLivePlatform.Url; PlayKey = CurrentLivePlatform.Password; }
-                else { PlayAddress = LocalStreamControl.GetRempAddress(); PlayKey = ""; }
+                else { PlayAddress = LocalStreamControl.GetRtmpAddress(); PlayKey = ""; }
             }
         }
         private void btnStop_Click(object sender, RoutedEventArgs e)
