@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using tordeno.Common.Enum;
 using tordeno.Model;
 using tordeno.ViewModel.UserControls;
 
@@ -37,7 +38,7 @@ namespace tordeno.UserControls
             lastRecordModeId = mode.Id;
             // Mode 3 is the camera: its preview opens when it is chosen and closes when another
             // mode is chosen.
-            if (mode.Id == 3)
+            if (mode.Id == (int)RecordMode.Camera)
             {
                 SettingVM.OpenCamera();
             }

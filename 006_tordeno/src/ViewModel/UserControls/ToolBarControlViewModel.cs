@@ -357,7 +357,7 @@ namespace tordeno.ViewModel.UserControls
                         if (RecordTime.Second == 0)
                         {
                             //计时开始
-                            if (MainWindowVM.SettingVM.CurrentRecordMode.Id == 2)
+                            if (MainWindowVM.SettingVM.CurrentRecordMode.Id == (int)RecordMode.Custom)
                             {
                                 //自定义
                                 if (MainWindowVM.AreaWindow == null)
@@ -377,7 +377,7 @@ namespace tordeno.ViewModel.UserControls
                                 }
                             }
 
-                            if (MainWindowVM.SettingVM.CurrentRecordMode.Id == 3)
+                            if (MainWindowVM.SettingVM.CurrentRecordMode.Id == (int)RecordMode.Camera)
                             {
                                 MainWindowVM.SettingVM.CloseCamera();
                             }
@@ -440,7 +440,7 @@ namespace tordeno.ViewModel.UserControls
             // Resetting to zero disables Finish and makes the next Record call a fresh start.
             RecordTime = new DateTime();
             MainWindowVM.ShowMainWindow();
-            if (MainWindowVM.SettingVM.CurrentRecordMode.Id == 2)
+            if (MainWindowVM.SettingVM.CurrentRecordMode.Id == (int)RecordMode.Custom)
             {
                 //自定义
                 ShowCustomArea(false);
