@@ -70,12 +70,12 @@ namespace tordeno.View
                 winBall.Show();
             }
             VM.BallWindow = winBall;
-            FloatRectWindow rectBall = new FloatRectWindow(VM);
+            FloatRectWindow winRect = new FloatRectWindow(VM);
             // The rect window is centred horizontally at the bottom of the work area. It is
             // created hidden.
-            rectBall.Left = (SystemParameters.WorkArea.Width - rectBall.Width) / 2;
-            rectBall.Top = SystemParameters.WorkArea.Height - rectBall.Height;
-            VM.RectWindow = rectBall;
+            winRect.Left = (SystemParameters.WorkArea.Width - winRect.Width) / 2;
+            winRect.Top = SystemParameters.WorkArea.Height - winRect.Height;
+            VM.RectWindow = winRect;
             #endregion
         }
         private void Border_PreviewMouseMove(object sender, System.Windows.Input.MouseEventArgs e)
