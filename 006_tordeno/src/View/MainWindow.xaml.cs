@@ -544,8 +544,7 @@ namespace tordeno.View
         /// <param name="e"></param>
         private void menu_edit_Click(object sender, RoutedEventArgs e)
         {
-            var info = FileListBox.SelectedItem;
-            VideoInfo videoinfo = info as VideoInfo;
+            VideoInfo videoinfo = FileListBox.SelectedItem as VideoInfo;
             if (videoinfo != null)
             {
                 Action<string> okAction = (name) =>
