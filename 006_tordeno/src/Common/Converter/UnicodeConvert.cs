@@ -16,13 +16,13 @@ namespace tordeno.Common.Converter
                 srcText = UnicodeToFormat(srcText);
 
                 string outText = "";
-                string orginText = srcText;
+                string remainingText = srcText;
                 int textCount = srcText.Length / 6;
                 for (int i = 0; i <= textCount - 1; i++)
                 {
                     string strBuff = "";
-                    strBuff = orginText.Substring(0, 6).Substring(2);
-                    orginText = orginText.Substring(6);
+                    strBuff = remainingText.Substring(0, 6).Substring(2);
+                    remainingText = remainingText.Substring(6);
                     byte[] bytes = new byte[2];
                     bytes[1] = byte.Parse(int.Parse(strBuff.Substring(0, 2), System.Globalization.NumberStyles.HexNumber).ToString());
                     bytes[0] = byte.Parse(int.Parse(strBuff.Substring(2, 2), System.Globalization.NumberStyles.HexNumber).ToString());
