@@ -105,8 +105,8 @@ namespace tordeno.ViewModel.UserControls
                 // only if no process with that name is running and the file exists.
                 if (value)
                 {
-                    var processName = System.Diagnostics.Process.GetProcessesByName("KeyCastOW");
-                    if (processName.Length > 0)
+                    var processes = System.Diagnostics.Process.GetProcessesByName("KeyCastOW");
+                    if (processes.Length > 0)
                         return;
                     var keyboardOverlayPath = System.IO.Path.Combine(GlobalManage.ApplicationBasePath, "KeyCastOW.exe");
                     if (System.IO.File.Exists(keyboardOverlayPath))
@@ -114,13 +114,13 @@ namespace tordeno.ViewModel.UserControls
                 }
                 else
                 {
-                    var processName = System.Diagnostics.Process.GetProcessesByName("KeyCastOW");
-                    if (processName.Length == 0)
+                    var processes = System.Diagnostics.Process.GetProcessesByName("KeyCastOW");
+                    if (processes.Length == 0)
                         return;
                     // Every running KeyCastOW process is first asked to close its main window and
                     // then killed. Each step has its own try, so a failure to close the window
                     // still lets Kill run, and a failure on one process does not stop the rest.
-                    foreach (var process in processName)
+                    foreach (var process in processes)
                     {
                         try
                         {
