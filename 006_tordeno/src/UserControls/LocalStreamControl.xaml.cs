@@ -128,7 +128,6 @@ namespace tordeno.UserControls
                     if (!exist.IdIsEmpty(exist)) { var es = LivePlatforms.Where(e => e.Id == exist.id).FirstOrDefault(); if (es != null) { es.Url = PlayAddress; es.Password = PlayKey; } }
                 }
 
-                var videoLevel = Model.config.GetValue(GlobalManage.configs, "video_level");
                 var rate = GlobalManage.GetPushRate();
                 if (rate > 0) { GlobalManage.recordManger.SetPushVideoRate(rate); }
                 GlobalManage.waitRecordingScreenType = erecording_screen_type.文件推流;
