@@ -276,10 +276,10 @@ namespace tordeno.UserControls
                             {
                                 continue;
                             }
-                            var file = System.IO.Path.GetDirectoryName(unZipPath);
-                            if (!Directory.Exists(file))
+                            var directory = System.IO.Path.GetDirectoryName(unZipPath);
+                            if (!Directory.Exists(directory))
                             {
-                                Directory.CreateDirectory(file);
+                                Directory.CreateDirectory(directory);
                             }
                             using (FileStream unZipFileStream = File.Create(unZipPath))
                             {
