@@ -474,18 +474,18 @@ namespace tordeno.UserControls
             {
 
                 var resultMinWindow = config.GetValue(GlobalManage.configs, "IsExit");
-                var minvalue = resultMinWindow.Data;
                 // The stored key records whether to exit outright, and the checkbox shows the
                 // opposite. For example, a stored "True" shows as IsMin false, and btnOk_Click
                 // writes (!IsMin) back, giving "True" again.
+                var minvalue = resultMinWindow.Data;
                 IsMin = !ObjectConvertHelper.ToBool(minvalue);
 
                 var resultShowBallWindow = config.GetValue(GlobalManage.configs, "show_floating_ball");
                 IsShowBallWindow = ObjectConvertHelper.ToBool(resultShowBallWindow.Data);
 
 
-                var resultShowRecordBor = config.GetValue(GlobalManage.configs, "show_region_record_box");
-                IsShowRect = ObjectConvertHelper.ToBool(resultShowRecordBor.Data);
+                var resultShowRecordBox = config.GetValue(GlobalManage.configs, "show_region_record_box");
+                IsShowRect = ObjectConvertHelper.ToBool(resultShowRecordBox.Data);
                 var resultShowToolbar = config.GetValue(GlobalManage.configs, "record_show_toolbar");
                 IsShowToolbar = ObjectConvertHelper.ToBool(resultShowToolbar.Data);
 
@@ -516,11 +516,11 @@ namespace tordeno.UserControls
                     CurrentOutputFormat = OutputFormatList.FirstOrDefault();
                 }
 
-                var resultImageSize = config.GetValue(GlobalManage.configs, "video_level");
+                var resultVideoLevel = config.GetValue(GlobalManage.configs, "video_level");
 
                 // The saved "video_level" id is matched against the quality rows in the same way,
                 // with the first row as the fallback.
-                CurrentImageQuality = ImageQualityList.Where(e => e.Id == ObjectConvertHelper.ToInt(resultImageSize.Data)).FirstOrDefault();
+                CurrentImageQuality = ImageQualityList.Where(e => e.Id == ObjectConvertHelper.ToInt(resultVideoLevel.Data)).FirstOrDefault();
                 if (CurrentImageQuality == null)
                 {
                     CurrentImageQuality = ImageQualityList.FirstOrDefault();
