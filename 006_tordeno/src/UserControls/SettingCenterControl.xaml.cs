@@ -477,8 +477,7 @@ namespace tordeno.UserControls
                 // The stored key records whether to exit outright, and the checkbox shows the
                 // opposite. For example, a stored "True" shows as IsMin false, and btnOk_Click
                 // writes (!IsMin) back, giving "True" again.
-                var minvalue = resultMinWindow.Data;
-                IsMin = !ObjectConvertHelper.ToBool(minvalue);
+                IsMin = !ObjectConvertHelper.ToBool(resultMinWindow.Data);
 
                 var resultShowBallWindow = config.GetValue(GlobalManage.configs, "show_floating_ball");
                 IsShowBallWindow = ObjectConvertHelper.ToBool(resultShowBallWindow.Data);
