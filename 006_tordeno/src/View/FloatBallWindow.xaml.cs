@@ -21,7 +21,7 @@ namespace tordeno.View
             DataContext = viewModel.ToolBarVM;
         }
 
-        private void Border_MouseLeftMouseDown(object sender, MouseButtonEventArgs e)
+        private void Border_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             if (e.LeftButton == MouseButtonState.Pressed)
             {
