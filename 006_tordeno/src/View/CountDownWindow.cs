@@ -41,15 +41,15 @@ namespace tordeno.View
             this.Owner = Application.Current.MainWindow;
             this.DataContext = this;
 
-            DispatcherTimer Timer = new DispatcherTimer();
-            Timer.Interval = new TimeSpan(0, 0, 1);
-            Timer.Tick += (s, a) =>
+            DispatcherTimer timer = new DispatcherTimer();
+            timer.Interval = new TimeSpan(0, 0, 1);
+            timer.Tick += (s, a) =>
             {
                 // Checked before the decrement, so with the default of 3 the display shows 3, 2, 1
                 // and the action runs on the third tick, about three seconds after Start.
                 if (this.CountDown == 1)
                 {
-                    Timer.Stop();
+                    timer.Stop();
                     this.Close();
                     // The pending screen type becomes the active one before it picks between file
                     // push and Record.
@@ -73,7 +73,7 @@ namespace tordeno.View
                 CountDown -= 1;
             };
 
-            Timer.Start();
+            timer.Start();
         }
     }
 }
