@@ -36,8 +36,8 @@ namespace tordeno.UserControls
         /// 确定
         /// </summary>
         /// <param name="sender"></param>
-        /// <param name="e2"></param>
-        private void btnOk_Click(object sender, RoutedEventArgs e2)
+        /// <param name="e"></param>
+        private void btnOk_Click(object sender, RoutedEventArgs e)
         {
             // 清除之前登录的账户
             Common.GlobalManage.ClearLoginUserInfo();
