@@ -180,15 +180,15 @@ namespace tordeno.Common
             int pushRate = 4096;
             if (videoLevel.Succeed)
             {
-                if (videoLevel.Data.ToInt(0) == 1)
+                if (videoLevel.Data.ToInt(0) == (int)evideo_level.低)
                 {
                     pushRate = 3072;
                 }
-                else if (videoLevel.Data.ToInt(0) == 2)
+                else if (videoLevel.Data.ToInt(0) == (int)evideo_level.正常)
                 {
                     pushRate = 5120;
                 }
-                else if (videoLevel.Data.ToInt(0) == 3)
+                else if (videoLevel.Data.ToInt(0) == (int)evideo_level.高)
                 {
                     pushRate = 8192;
                 }
@@ -443,15 +443,15 @@ namespace tordeno.Common
             var level = config.GetValue(GlobalManage.configs, "video_level");
             if (level.Succeed)
             {
-                if (level.Data.ToInt(0) == 1)
+                if (level.Data.ToInt(0) == (int)evideo_level.低)
                 {
                     levelType = RecordManger.VideoLevel.Low;
                 }
-                else if (level.Data.ToInt(0) == 2)
+                else if (level.Data.ToInt(0) == (int)evideo_level.正常)
                 {
                     levelType = RecordManger.VideoLevel.Normal;
                 }
-                else if (level.Data.ToInt(0) == 3)
+                else if (level.Data.ToInt(0) == (int)evideo_level.高)
                 {
                     levelType = RecordManger.VideoLevel.High;
                 }
