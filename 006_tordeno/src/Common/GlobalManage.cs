@@ -349,7 +349,7 @@ namespace tordeno.Common
 
                                 if (totalBytes > 0)
                                 {
-                                    double percent = ((double)progress / (double)totalBytes) * 100;
+                                    double percent = ((double)progress / totalBytes) * 100;
                                     {
                                         if (@interface != null)
                                         {
