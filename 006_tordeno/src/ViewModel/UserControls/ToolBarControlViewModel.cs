@@ -214,7 +214,7 @@ namespace tordeno.ViewModel.UserControls
         /// <summary>  
         /// 文件位置命令  
         /// </summary>  
-        public DelegateCommand FileLocalCommand { get; set; }
+        public DelegateCommand FileLocationCommand { get; set; }
 
         /// <summary>  
         /// 打开画板命令  
@@ -571,7 +571,7 @@ namespace tordeno.ViewModel.UserControls
             this.VoiceAdjustCommand = new DelegateCommand(this.VoiceAdjust);
             this.BeginOrPauseCommand = new DelegateCommand(this.BeginOrPauseRecord);
             this.FinishCommand = new DelegateCommand(this.FinishRecord, this.CanFinishRecord);
-            this.FileLocalCommand = new DelegateCommand(this.FileLocation);
+            this.FileLocationCommand = new DelegateCommand(this.FileLocation);
             this.DrawBoardCommand = new DelegateCommand(this.DrawBoard);
             // Subscribes before reading cameras so status events raised from here on reach this
             // view model.
