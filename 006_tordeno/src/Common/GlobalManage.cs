@@ -836,10 +836,10 @@ namespace tordeno.Common
 
         public static void UpdateNewVersion()
         {
-            var loginBack = new BackgroundWorker();
-            loginBack.DoWork += DownloadNewVersion_DoWork;
-            loginBack.RunWorkerAsync();
-            loginBack.RunWorkerCompleted += DownloadNewVersion_RunWorkerCompleted;
+            var versionBack = new BackgroundWorker();
+            versionBack.DoWork += DownloadNewVersion_DoWork;
+            versionBack.RunWorkerAsync();
+            versionBack.RunWorkerCompleted += DownloadNewVersion_RunWorkerCompleted;
         }
 
         private static void DownloadNewVersion_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -941,9 +941,9 @@ namespace tordeno.Common
         /// </summary>
         public static void UpdateBackgroundData()
         {
-            var loginBack = new BackgroundWorker();
-            loginBack.DoWork += DownloadBackgroundData_DoWork;
-            loginBack.RunWorkerAsync();
+            var dataBack = new BackgroundWorker();
+            dataBack.DoWork += DownloadBackgroundData_DoWork;
+            dataBack.RunWorkerAsync();
         }
 
         private static void DownloadBackgroundData_DoWork(object sender, DoWorkEventArgs e2)
