@@ -907,7 +907,7 @@ namespace tordeno.Common
                             }
                             else
                             {
-                                e2.Result = Tuple.Create<bool, string, string>(true, savePath, result.Data.descript);
+                                e2.Result = Tuple.Create(true, savePath, result.Data.descript);
                                 return;
                             }
                         }
@@ -929,7 +929,7 @@ namespace tordeno.Common
                         else
                         {
                             config.SetValue("newVersionFile", savePath, configs.Where(e => e.name == "newVersionFile").FirstOrDefault());
-                            e2.Result = Tuple.Create<bool, string, string>(true, savePath, result.Data.descript);
+                            e2.Result = Tuple.Create(true, savePath, result.Data.descript);
                         }
                     }
                 }
@@ -1044,7 +1044,7 @@ namespace tordeno.Common
         {
             var reportBack = new BackgroundWorker();
             reportBack.DoWork += ReportLogWorker_DoWork;
-            reportBack.RunWorkerAsync(Tuple.Create<ereport_log_type, string>(type, text));
+            reportBack.RunWorkerAsync(Tuple.Create(type, text));
         }
 
         private static void ReportLogWorker_DoWork(object sender, DoWorkEventArgs e)
