@@ -57,7 +57,7 @@ namespace tordeno.UserControls
             VideoCaptureDevice videoCaptureDevice = new VideoCaptureDevice(devices[0].MonikerString);
             player.VideoSource = videoCaptureDevice;
             player.AutoSizeControl = true;
-            player.NewFrame += new VideoSourcePlayer.NewFrameHandler(Player_NewFrame);
+            player.NewFrame += Player_NewFrame;
             player.Start();
 
         }

@@ -165,8 +165,8 @@ namespace tordeno.UserControls
 
                     intface.StartProgress();
                     BackgroundWorker b = new BackgroundWorker();
-                    b.DoWork += new DoWorkEventHandler(DownloadWork_DoWork);
-                    b.RunWorkerCompleted += new RunWorkerCompletedEventHandler(DownloadWork_RunWorkerCompleted);
+                    b.DoWork += DownloadWork_DoWork;
+                    b.RunWorkerCompleted += DownloadWork_RunWorkerCompleted;
                     b.RunWorkerAsync(Tuple.Create(GlobalManage.nginxPathFile, cachePath, intface));
                 }
                 else

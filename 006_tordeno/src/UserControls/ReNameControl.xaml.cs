@@ -28,7 +28,7 @@ namespace tordeno.UserControls
             InitializeComponent();
             this.DataContext = this;
             this.EditAction = editAction;
-            this.Loaded += new RoutedEventHandler(ReNameControl_Loaded);
+            this.Loaded += ReNameControl_Loaded;
             this.CustomName = name;
             
         }
