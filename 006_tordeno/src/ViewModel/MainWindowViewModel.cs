@@ -1140,7 +1140,7 @@ namespace tordeno.ViewModel
                             size_str = FileM.FormatFileSizeString(info.Length)
                         };
                         // AddOrUpdate returns the row key, and it is stored back onto the record.
-                        dbFile.id = dbFile.AddOrUpdate<video_files>(dbFile, "video_files", "id", null);
+                        dbFile.id = dbFile.AddOrUpdate(dbFile, "video_files", "id");
 
                         var item = new VideoInfo()
                         {
